@@ -1,0 +1,8 @@
+public class RestoreTrafficDTO
+{
+    public long credits
+    {
+        get;
+        set;
+    }
+}

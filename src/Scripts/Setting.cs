@@ -1,0 +1,4 @@
+public class Setting 
+{
+    public static string ServerUrl = "http://slotapi.promo-server.example/crosspromo/";
+}
