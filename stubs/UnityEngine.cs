@@ -133,6 +133,15 @@ namespace UnityEngine
 			return default(T);
 		}
 
+		public T[] GetComponents<T> ()
+		{
+			List<T> found = new List<T> ();
+			foreach (Component c in m_Components)
+				if (c is T)
+					found.Add ((T)(object)c);
+			return found.ToArray ();
+		}
+
 		public Component GetComponent (string _Type)
 		{
 			foreach (Component c in m_Components)
@@ -292,8 +301,11 @@ namespace UnityEngine
 		/// <summary>Drops every object, coroutine and pending input, as when the program starts again.</summary>
 		public static void Reset ()
 		{
-			foreach (GameObject go in Objects)
+			foreach (GameObject go in Objects) {
 				go.m_Destroyed = true;
+				foreach (Component c in go.m_Components)
+					c.m_Destroyed = true;
+			}
 			Objects.Clear ();
 			s_Coroutines.Clear ();
 			KeysUp.Clear ();
@@ -354,7 +366,8 @@ namespace UnityEngine
 			}
 		}
 
-		static void SwitchScene (string _Name)
+		/// <summary>Replaces the scene's objects (but those kept on load) with the named scene's.</summary>
+		public static void SwitchScene (string _Name)
 		{
 			Print ("LoadScene " + _Name);
 			if (!Scenes.ContainsKey (_Name)) {
@@ -430,10 +443,12 @@ namespace UnityEngine
 			if (go != null) {
 				foreach (Transform child in go.transform.m_Children.ToArray ())
 					Destroy (child.gameObject);
-				foreach (Component c in go.m_Components.ToArray ())
-					Destroy (c);
 				go.transform.SetParent (null);
 				Objects.Remove (go);
+				foreach (Component c in go.m_Components) {
+					Call (c, "OnDestroy");
+					c.m_Destroyed = true;
+				}
 			} else if (_Obj is Component) {
 				Call ((Component)_Obj, "OnDestroy");
 				((Component)_Obj).gameObject.m_Components.Remove ((Component)_Obj);
