@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Globalization;
 using System.Reflection;
 using TMPro;
@@ -84,20 +85,31 @@ public static class Commands
 			p.SetValue (c, value);
 	}
 
+	static void ShowReel (Component _Reel)
+	{
+		IList Symbols = (IList)_Reel.GetType ().GetField ("m_Symbols").GetValue (_Reel);
+		if (Symbols.Count == 0 || !((Component)Symbols [0]).gameObject.activeInHierarchy)
+			return;
+		string Line = "reel " + _Reel.name + ":";
+		for (int Row = Symbols.Count - 1; Row >= 0; --Row)
+			Line += " " + Symbols [Row];
+		Engine.Print (Line);
+	}
+
 	/// <summary>Prints the screen: open panels, active texts and buttons, images, animators.</summary>
 	public static void Show ()
 	{
 		Engine.Print ("scene " + Engine.SceneName);
 		foreach (GameObject panel in Scenes.Panels)
-			if (panel != null)
-				Engine.Print ("panel " + panel.name + (panel.activeInHierarchy ? " open" : " closed"));
+			if (panel != null && panel.activeInHierarchy)
+				Engine.Print ("panel " + panel.name + " open");
 		foreach (GameObject go in Engine.Objects.ToArray ()) {
 			if (!go.activeInHierarchy)
 				continue;
 			foreach (Component c in go.GetComponents<Component> ()) {
-				if (c is Text)
+				if (c is Text && !string.IsNullOrEmpty (((Text)c).text))
 					Engine.Print ("text " + go.name + ": " + ((Text)c).text);
-				else if (c is TextMeshProUGUI)
+				else if (c is TextMeshProUGUI && !string.IsNullOrEmpty (((TextMeshProUGUI)c).text))
 					Engine.Print ("text " + go.name + ": " + ((TextMeshProUGUI)c).text);
 				else if (c is Button)
 					Engine.Print ("button " + go.name + (((Button)c).interactable ? " interactable" : " not interactable"));
@@ -105,6 +117,10 @@ public static class Commands
 					Engine.Print ("image " + go.name + ": " + ((RawImage)c).texture.width + "x" + ((RawImage)c).texture.height);
 				else if (c is Animator && ((Animator)c).LastTrigger != null)
 					Engine.Print ("animator " + go.name + ": " + ((Animator)c).LastTrigger);
+				else if (c is CPayLine && c.ToString ().Contains (" drawn"))
+					Engine.Print ("payline " + c);
+				else if (c.GetType ().GetField ("m_Symbols") != null)
+					ShowReel (c);
 			}
 		}
 	}

@@ -18,6 +18,7 @@ public static class Scenes
 		Engine.Scenes ["CheckBlock"] = BuildCheckBlock;
 		Engine.Scenes ["FirstScene"] = BuildLobby;
 		Engine.Scenes ["Lobby"] = BuildLobby;
+		Engine.Scenes ["Slot1"] = SlotScene.Build;
 	}
 
 	public static GameObject Make (string _Name, GameObject _Parent)
@@ -40,6 +41,13 @@ public static class Scenes
 		return panel;
 	}
 
+	/// <summary>The scene's UserManager, kept across scene loads, unless one is kept already.</summary>
+	public static void AddUserManager ()
+	{
+		if (Object.FindObjectOfType (typeof(UserManager)) == null)
+			Object.DontDestroyOnLoad (Add<UserManager> ("UserManager", null));
+	}
+
 	static void BuildCheckBlock ()
 	{
 		Add<Camera> ("MainCamera", null);
@@ -53,8 +61,7 @@ public static class Scenes
 	static void BuildLobby ()
 	{
 		Add<Camera> ("MainCamera", null);
-		if (Object.FindObjectOfType (typeof(UserManager)) == null)
-			Object.DontDestroyOnLoad (Add<UserManager> ("UserManager", null));
+		AddUserManager ();
 
 		MenuControllerScript menu = Add<MenuControllerScript> ("Menu", null);
 		menu.SlotsButton = Add<Button> ("SlotsButton", menu.gameObject);

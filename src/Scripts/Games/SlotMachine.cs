@@ -30,7 +30,7 @@ public class CSlotMachineLuckyLadysCharm : CSlotMachineBase
 	public float AutoSpinTimeout = 0.5f;
 	public float ExitTimeout = 1.0f;
 	
-	public ECheckPayLinesType CheckType = ECheckPayLinesType.CPLT_FROM_RIGHT_TO_LEFT;
+	public ECheckPayLinesType CheckType = ECheckPayLinesType.CPLT_FromRightToLeft;
 	
 	public int DefaultBetIndex = 0;                    
 	
@@ -307,7 +307,7 @@ public class CSlotMachineLuckyLadysCharm : CSlotMachineBase
 		m_SpinedSymbolsCount = 0;
 		for(int i = 0; i < m_Reels.Length; ++i)
 		{
-			int ReelIndex = CheckType == ECheckPayLinesType.CPLT_FROM_LEFT_TO_RIGHT? i: m_Reels.Length - 1 - i;
+			int ReelIndex = CheckType == ECheckPayLinesType.CPLT_FromLeftToRight? i: m_Reels.Length - 1 - i;
 
 			int OffsetIndex = Random.Range(RandMin, RandMax);
 			if(IsBonusGameActive() == true)
@@ -1102,7 +1102,7 @@ public class CSlotMachineLuckyLadysCharm : CSlotMachineBase
 			
 			Vector2[] ReelConfig = PayLinesConfig.GetLineCells(PayLineIndex);
 			
-			int BaseReelIndex = CheckType == ECheckPayLinesType.CPLT_FROM_LEFT_TO_RIGHT? 0: ReelConfig.Length - 1;
+			int BaseReelIndex = CheckType == ECheckPayLinesType.CPLT_FromLeftToRight? 0: ReelConfig.Length - 1;
 			bool IsWild = false;
 			CSymbolLuckyLadysCharm BaseSymbol = m_Symbols[(int)ReelConfig[BaseReelIndex].x, (int)ReelConfig[BaseReelIndex].y];
 			ESymbolTypeLuckyLadysCharm SelectType = BaseSymbol.GetSymbolType();
@@ -1128,7 +1128,7 @@ public class CSlotMachineLuckyLadysCharm : CSlotMachineBase
 			
 			for(int ReelIndex = 1; ReelIndex < ReelConfig.Length; ReelIndex++)
 			{
-				int NextReelIndex = CheckType == ECheckPayLinesType.CPLT_FROM_LEFT_TO_RIGHT? ReelIndex: BaseReelIndex - ReelIndex;
+				int NextReelIndex = CheckType == ECheckPayLinesType.CPLT_FromLeftToRight? ReelIndex: BaseReelIndex - ReelIndex;
 				CSymbolLuckyLadysCharm Symbol = m_Symbols[(int)ReelConfig[NextReelIndex].x, (int)ReelConfig[NextReelIndex].y];
 				
 				if(Symbol.GetSymbolType() == ESymbolTypeLuckyLadysCharm.ST_SCATTER || TrySelectType == ESymbolTypeLuckyLadysCharm.ST_SCATTER)

@@ -7,12 +7,6 @@ using TMPro;
 using CodeStage.AntiCheat.ObscuredTypes;
 using System;
 
-public enum ECheckPayLinesType
-{
-	CPLT_FromLeftToRight = 0,
-	CPLT_FromRightToLeft,
-}
-
 [RequireComponent (typeof(AudioSource))]
 public class CSlotMachineDolphinAndPearlsDeluxe : CSlotMachineBase
 {

@@ -1,0 +1,3 @@
+public class CSymbolLuckyLadysCharm : CSymbol<ESymbolTypeLuckyLadysCharm>
+{
+}

@@ -1,0 +1,5 @@
+public enum ECheckPayLinesType
+{
+	CPLT_FromLeftToRight = 0,
+	CPLT_FromRightToLeft,
+}

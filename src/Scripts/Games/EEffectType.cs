@@ -1,0 +1,5 @@
+public enum EEffectType
+{
+	ET_Grayscale = 0,
+	ET_Darkening,
+}

@@ -1,0 +1,14 @@
+public enum ESymbolTypeLuckyLadysCharm
+{
+	ST_INVALID = -1,
+	ST_TEN = 0,
+	ST_JACK,
+	ST_QUEEN,
+	ST_KING,
+	ST_ACE,
+	ST_HORSESHOE,
+	ST_LADYBUG,
+	ST_CLOVER,
+	ST_WILD,
+	ST_SCATTER,
+}
