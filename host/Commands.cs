@@ -20,6 +20,7 @@ public static class Commands
 			return true;
 		switch (words [0]) {
 		case "click":
+			Engine.Tick ();
 			Click (words [1]);
 			Engine.Tick ();
 			break;
@@ -27,6 +28,7 @@ public static class Commands
 			Engine.Run (float.Parse (words [1], CultureInfo.InvariantCulture));
 			break;
 		case "key":
+			Engine.Tick ();
 			Engine.PressKey ((KeyCode)Enum.Parse (typeof(KeyCode), words [1]));
 			Engine.Tick ();
 			break;

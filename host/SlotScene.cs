@@ -17,7 +17,7 @@ using UnityEngine.UI;
 public static class SlotScene
 {
 	/// <summary>What the scene has hidden until the slot shows it.</summary>
-	static readonly string[] HiddenAtStart = { "StopSpinButton", "StopAutoButton", "TakeButton", "RiskButton", "CloseRiskButton", "DebugPanel", "m_MenuInfo", "GameOverMenu", "TournamentOverMenu" };
+	static readonly string[] HiddenAtStart = { "StopSpinButton", "AutoButton", "StopAutoButton", "TakeButton", "RiskButton", "CloseRiskButton", "DebugPanel", "m_MenuInfo", "GameOverMenu", "TournamentOverMenu" };
 	const int PlaceholderClipsCount = 15;
 	const int RiskCardsCount = 4;
 
@@ -38,8 +38,9 @@ public static class SlotScene
 	}
 
 	/// <summary>
-	/// Sets each public field that the data file names, and makes what an unset one refers to. A helper's widgets go
-	/// into the panel (GameObject field) declared before them, and are named after their owner.
+	/// Sets each public field that the data file names, and makes what an unset one refers to. A helper's panels
+	/// (GameObject fields) stand on their own; its widgets go into the panel declared before them, and are named
+	/// after their owner.
 	/// </summary>
 	static void Fill (Component _Owner)
 	{
@@ -51,7 +52,7 @@ public static class SlotScene
 			if (Fields [Field.Name] != null)
 				Field.SetValue (_Owner, Fields [Field.Name].ToObject (Field.FieldType));
 			else if (Field.GetValue (_Owner) == null)
-				Field.SetValue (_Owner, Make (Field.FieldType, Name, Parent));
+				Field.SetValue (_Owner, Make (Field.FieldType, Name, IsSlot || Field.FieldType != typeof(GameObject) ? Parent : null));
 			if (!IsSlot && Field.FieldType == typeof(GameObject))
 				Parent = (GameObject)Field.GetValue (_Owner);
 			if (Array.IndexOf (HiddenAtStart, Field.Name) >= 0)
@@ -141,7 +142,7 @@ public static class SlotScene
 			Strip.SetValue (Reel, Types);
 			IList Symbols = (IList)_ReelType.GetField ("m_Symbols").GetValue (Reel);
 			for (int Row = 0; Row < CSlotMachineBase.SymbolsCount; ++Row)
-				Symbols.Add (Scenes.Make ("Symbol" + Row, Reel.gameObject).AddComponent (SymbolType));
+				Symbols.Add (Scenes.Make (Reel.name + ".Symbol" + Row, Reel.gameObject).AddComponent (SymbolType));
 			Reels.SetValue (Reel, i);
 		}
 		return Reels;

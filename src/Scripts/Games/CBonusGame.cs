@@ -5,10 +5,11 @@ using UnityEngine;
 
 /// <summary>
 /// The free spins: the panel that announces them, a retrigger or their total, closed after ShowTime; the bonus reels,
-/// background and music while they run; the spins left and the win.
+/// background, music and counters (spins left, win) while they run.
 /// </summary>
 public class CBonusGame : MonoBehaviour
 {
+	public GameObject Hud = null;
 	public TextMeshProUGUI SpinCountText = null;
 	public TextMeshProUGUI WinText = null;
 	public GameObject Panel = null;
@@ -30,6 +31,7 @@ public class CBonusGame : MonoBehaviour
 		m_GetWinSum = _GetWinSum;
 		m_Background = _Background;
 		Panel.SetActive (false);
+		Hud.SetActive (false);
 		m_Background.SetActive (false);
 	}
 
@@ -84,6 +86,7 @@ public class CBonusGame : MonoBehaviour
 		if (m_SetCurrentReel != null)
 			m_SetCurrentReel (_IsVisible);
 		m_Background.SetActive (_IsVisible);
+		Hud.SetActive (_IsVisible);
 		AudioSource Music = m_Background.GetComponent<AudioSource> ();
 		if (_IsVisible)
 			Music.Play ();

@@ -1,0 +1,252 @@
+using System;
+using CodeStage.AntiCheat.ObscuredTypes;
+using UnityEngine;
+using Xunit;
+
+/// <summary>The jobs every slot machine offers (shared/SLOT-JOBS.md): one [Theory] a job, a row a slot.</summary>
+public class SlotTests : SlotPlay
+{
+	/// <summary>Each slot with a symbol that pays five in a row, five reels' symbols that pay nothing together, its scatter.</summary>
+	public static readonly TheoryData<string, string, string, string> Slots = new TheoryData<string, string, string, string> {
+		{ "LuckyLadysCharm", "ST_KING", "ST_TEN|ST_JACK|ST_QUEEN|ST_KING|ST_ACE", "ST_SCATTER" },
+	};
+
+	void OpenPaying (string _Slot, string _Paying)
+	{
+		Open (_Slot, _Paying, _Paying, _Paying, _Paying, _Paying);
+	}
+
+	[Theory, MemberData (nameof (Slots))]
+	public void SpinTakesTheBetLandsTheReelsAndPresentsTheWonLines (string _Slot, string _Paying, string _Losing, string _Scatter)
+	{
+		OpenPaying (_Slot, _Paying);
+		Run ("click StartSpin", "wait 1");
+		Assert.Equal (990, Credits);
+		Assert.False (Interactable ("SpinButton"));
+		Run ("wait 1.5");
+		Assert.True (Active ("StopSpinButton"));
+		Run ("wait 2");
+		Assert.True (Win > 0);
+		Assert.Equal (UserManager.Instance.FormatCredits (Win), Text ("WinText"));
+		Assert.True (Active ("TakeButton") && Active ("RiskButton"));
+		Assert.False (Active ("StopSpinButton"));
+		Assert.Contains (" won ", string.Join ("|", PayLines ()));
+	}
+
+	[Theory, MemberData (nameof (Slots))]
+	public void StopSpinLandsTheReelsAtOnce (string _Slot, string _Paying, string _Losing, string _Scatter)
+	{
+		OpenPaying (_Slot, _Paying);
+		Run ("click StartSpin", "wait 0.2", "click StopSpin", "wait 0.5");
+		Assert.True (Win > 0);
+	}
+
+	[Theory, MemberData (nameof (Slots))]
+	public void TakeAddsTheWinToTheCreditsAndSavesThem (string _Slot, string _Paying, string _Losing, string _Scatter)
+	{
+		OpenPaying (_Slot, _Paying);
+		Run ("click StartSpin", "wait 4");
+		long Won = Win;
+		Run ("click OnTakeButtonClick");
+		Assert.Equal (990 + Won, Credits);
+		Assert.Equal (0, Win);
+		Assert.False (Active ("TakeButton"));
+		Engine.Reset ();
+		Assert.Equal (990 + Won, ObscuredPrefs.GetLong ("Credits"));
+	}
+
+	static int Rank (string _Card)
+	{
+		return Array.IndexOf (new string[] { "2", "3", "4", "5", "6", "7", "8", "9", "10", "J", "Q", "K", "A" }, _Card.Substring (0, _Card.Length - 1));
+	}
+
+	[Theory, MemberData (nameof (Slots))]
+	public void RiskDoublesOnAHigherCardLosesOnALowerAndPlaysAgain (string _Slot, string _Paying, string _Losing, string _Scatter)
+	{
+		OpenPaying (_Slot, _Paying);
+		Run ("click StartSpin", "wait 4");
+		for (int Round = 0; Round < 6 && Win > 0; ++Round) {
+			long Stake = Win;
+			Run ("wait 0.5", "click OnRiskButtonClick");
+			Assert.True (Active ("RiskGame.Panel"));
+			Assert.Equal (UserManager.Instance.FormatCredits (Stake), Text ("RiskGame.StakeText"));
+			int Dealer = Rank (Text ("RiskGame.DealerCardText"));
+			Run ("click SelectCard2");
+			Assert.False (Interactable ("TakeButton"));
+			Run ("wait 1.5");
+			int Player = Rank (Text ("RiskGame.PlayerCardTexts2"));
+			Assert.Equal (Player > Dealer ? Stake * 2 : Player < Dealer ? 0 : Stake, Win);
+			Assert.Equal (Player < Dealer, Active ("CloseRiskButton"));
+		}
+		Run ("wait 0.5", Win > 0 ? "click OnTakeButtonClick" : "click OnCloseRiskButtonClick", "wait 0.5");
+		Assert.False (Active ("RiskGame.Panel"));
+		Assert.Equal (0, Win);
+	}
+
+	[Theory, MemberData (nameof (Slots))]
+	public void BetAndLinesStepWhileTheCreditsCoverThem (string _Slot, string _Paying, string _Losing, string _Scatter)
+	{
+		ObscuredPrefs.SetLong ("Credits", 25);
+		Open (_Slot);
+		Assert.Equal ("10", Text ("LinesText"));
+		Assert.False (Interactable ("DecBetLineButton"));
+		Assert.False (Interactable ("IncLinesButton"));
+		Assert.True (Interactable ("IncBetLineButton"));
+		Run ("click IncBetLine", "wait 0.5");
+		Assert.Equal ("20", Text ("BetText"));
+		Assert.True (Interactable ("DecBetLineButton"));
+		Assert.False (Interactable ("IncBetLineButton"));
+		Run ("click DecActivePayLines", "wait 0.5");
+		Assert.Equal ("9", Text ("LinesText"));
+		Assert.Equal ("18", Text ("BetText"));
+		Assert.True (Interactable ("IncLinesButton"));
+		Run ("click DecBetLine", "wait 0.5");
+		Assert.Equal ("9", Text ("BetText"));
+	}
+
+	[Theory, MemberData (nameof (Slots))]
+	public void AutoSpinSpinsAndTakesUntilStopped (string _Slot, string _Paying, string _Losing, string _Scatter)
+	{
+		OpenPaying (_Slot, _Paying);
+		Run ("click StartSpin", "wait 0.5", "click OnAutoButtonClick", "wait 60");
+		Assert.True (Credits > 1000);
+		Run ("click OnStopAutoButtonClick", "wait 30");
+		long Stopped = Credits + Win;
+		Run ("wait 30");
+		Assert.Equal (Stopped, Credits + Win);
+		Assert.True (Interactable ("SpinButton"));
+	}
+
+	[Theory, MemberData (nameof (Slots))]
+	public void OutOfCreditsRefillsToAThousandAndAsksForTheVideo (string _Slot, string _Paying, string _Losing, string _Scatter)
+	{
+		ObscuredPrefs.SetLong ("Credits", 10);
+		Open (_Slot, _Losing.Split ('|'));
+		Run ("click StartSpin", "wait 5");
+		Assert.Equal (1000, Credits);
+		Assert.Contains ("Ads.Video.Show", Engine.Log);
+	}
+
+	[Theory, MemberData (nameof (Slots))]
+	public void InfoShowsThePayTableForTheBetKeepsItCurrentAndCloses (string _Slot, string _Paying, string _Losing, string _Scatter)
+	{
+		Open (_Slot);
+		Run ("click OnInfoButtonClick");
+		Assert.True (Active ("MenuInfo"));
+		string Pays = Text ("MenuInfo.PayTableInfo.PayTexts1");
+		Run ("wait 0.5", "click IncBetLine");
+		Assert.NotEqual (Pays, Text ("MenuInfo.PayTableInfo.PayTexts1"));
+		Run ("click CMenuInfo.OnCloseButtonClick");
+		Assert.False (Active ("MenuInfo"));
+	}
+
+	[Theory, MemberData (nameof (Slots))]
+	public void ExitsLeaveAfterTheDelayAndShutTheAdsDown (string _Slot, string _Paying, string _Losing, string _Scatter)
+	{
+		Open (_Slot);
+		Run ("click OnFreeCreditsButtonClick", "wait 1.5");
+		Assert.Contains ("Scene 'FreeCredits' couldn't be loaded because it has not been added to the build settings", Engine.Log);
+		Assert.Equal ("Slot1", UserManager.Instance.GetPreviorsScene ());
+		Run ("click OnTournamentsButtonClick", "wait 1.5");
+		Assert.Contains ("LoadScene TournamentsMenu", Engine.Log);
+		Run ("click OnLobbyButtonClick", "wait 0.5");
+		Assert.Equal ("Slot1", Engine.SceneName);
+		Run ("wait 1");
+		Assert.Equal ("Lobby", Engine.SceneName);
+		Assert.Contains ("Ads.Banner.Hide", Engine.Log);
+	}
+
+	[Theory, MemberData (nameof (Slots))]
+	public void CheatButtonStartsFreeSpinsAndTheOtherTogglesTheDebugPanel (string _Slot, string _Paying, string _Losing, string _Scatter)
+	{
+		Open (_Slot);
+		Run ("click OnCheatSwitchEffectButtonClick");
+		Assert.True (Active ("DebugPanel"));
+		Run ("click OnCheatBonusButtonClick");
+		Assert.True (Active ("BonusGame.Panel"));
+		Assert.True (IsBonusGame);
+		Run ("wait 3.5");
+		Assert.True (Active ("BonusReel0"));
+		Assert.Equal ((Get<int> ("m_BonusSpinCount")).ToString (), Text ("BonusGame.SpinCountText"));
+		Run ("click OnCheatSwitchEffectButtonClick");
+		Assert.False (Active ("DebugPanel"));
+	}
+
+	[Theory, MemberData (nameof (Slots))]
+	public void ScattersOpenFreeSpinsOnTheBonusReelsThatEndWithTheTotal (string _Slot, string _Paying, string _Losing, string _Scatter)
+	{
+		Open (_Slot, _Scatter, _Scatter, _Scatter);
+		Run ("click StartSpin", "wait 4");
+		Assert.False (Interactable ("TakeButton"));
+		Run ("wait 6.5");
+		Assert.True (Active ("BonusGame.Panel"));
+		int FreeSpins = Get<int> ("m_BonusSpinCount");
+		Assert.Equal (FreeSpins + " FREE GAMES", Text ("BonusGame.PanelText"));
+		Run ("wait 3.5");
+		Assert.True (Active ("BonusReel0.Symbol0"));
+		Assert.False (Active ("BaseReel0.Symbol0"));
+		Assert.True (Active ("BonusBackgroundGroup"));
+		Assert.Equal ((FreeSpins - 1).ToString (), Text ("BonusGame.SpinCountText"));
+		for (int i = 0; i < 900 && !(Active ("BonusGame.Panel") && Text ("BonusGame.PanelText").StartsWith ("FEATURE WIN")); ++i)
+			Run ("wait 1");
+		Assert.Equal ("FEATURE WIN " + UserManager.Instance.FormatCredits (Win), Text ("BonusGame.PanelText"));
+		Run ("wait 3.5");
+		Assert.False (IsBonusGame);
+		Assert.True (Active ("BaseReel0.Symbol0"));
+		Assert.True (Active ("TakeButton") && Interactable ("TakeButton"));
+	}
+
+	[Theory, MemberData (nameof (Slots))]
+	public void APendingWinIsCreditedAfterARestart (string _Slot, string _Paying, string _Losing, string _Scatter)
+	{
+		OpenPaying (_Slot, _Paying);
+		Run ("click StartSpin", "wait 4");
+		long Won = Win;
+		Engine.Reset ();
+		Open (_Slot);
+		Assert.Equal (990 + Won, Credits);
+		Assert.Equal (0, Win);
+	}
+
+	[Theory, MemberData (nameof (Slots))]
+	public void AnUnfinishedBonusResumesAfterARestart (string _Slot, string _Paying, string _Losing, string _Scatter)
+	{
+		Open (_Slot, _Losing.Split ('|'));
+		Run ("click OnCheatBonusButtonClick", "wait 4");
+		int Left = Get<int> ("m_BonusSpinCount");
+		Engine.Reset ();
+		Open (_Slot);
+		Assert.True (IsBonusGame);
+		Assert.True (Active ("BonusReel0.Symbol0"));
+		Assert.Equal (Left - 1, Get<int> ("m_BonusSpinCount"));
+		Assert.True (Active ("BonusBackgroundGroup"));
+	}
+
+	[Theory, MemberData (nameof (Slots))]
+	public void TournamentSpinsAreFreeWinsScoreAndTheLastSpinEndsIt (string _Slot, string _Paying, string _Losing, string _Scatter)
+	{
+		SlotScene.StartTournament (1, 100);
+		OpenPaying (_Slot, _Paying);
+		Assert.True (Active ("TournamentGame.TournamentUI"));
+		Run ("click StartSpin", "wait 4");
+		Assert.Equal (1000, Credits);
+		Assert.Equal ("0", Text ("TournamentGame.SpinCountText"));
+		long Won = Win;
+		Run ("click OnTakeButtonClick");
+		Assert.True (Active ("MenuInfo.TournamentOverMenu"));
+		Assert.Equal (Won.ToString (), Text ("MenuInfo.TournamentScoreText"));
+		Assert.Equal ((int)Won, UserManager.Instance.GetCurrentTournament ().m_Score);
+		Assert.False (ObscuredPrefs.GetBool ("IsTournamentActive"));
+	}
+
+	[Theory, MemberData (nameof (Slots))]
+	public void TournamentEndsWhenItsTimeRunsOut (string _Slot, string _Paying, string _Losing, string _Scatter)
+	{
+		SlotScene.StartTournament (50, 2);
+		Open (_Slot, _Losing.Split ('|'));
+		Run ("wait 1");
+		Assert.False (Active ("MenuInfo.TournamentOverMenu"));
+		Run ("wait 1.5");
+		Assert.True (Active ("MenuInfo.TournamentOverMenu"));
+	}
+}
