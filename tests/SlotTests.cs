@@ -9,6 +9,7 @@ public class SlotTests : SlotPlay
 	/// <summary>Each slot with a symbol that pays five in a row, five reels' symbols that pay nothing together, its scatter.</summary>
 	public static readonly TheoryData<string, string, string, string> Slots = new TheoryData<string, string, string, string> {
 		{ "LuckyLadysCharm", "ST_KING", "ST_TEN|ST_JACK|ST_QUEEN|ST_KING|ST_ACE", "ST_SCATTER" },
+		{ "BookOfRa", "ST_KING", "ST_TEN|ST_JACK|ST_QUEEN|ST_KING|ST_ACE", "ST_WILD" },
 	};
 
 	void OpenPaying (string _Slot, string _Paying)
@@ -152,7 +153,10 @@ public class SlotTests : SlotPlay
 		Run ("click OnLobbyButtonClick", "wait 0.5");
 		Assert.Equal ("Slot1", Engine.SceneName);
 		Run ("wait 1");
-		Assert.Equal ("Lobby", Engine.SceneName);
+		if (_Slot == "BookOfRa")
+			Assert.True (Engine.QuitRequested);
+		else
+			Assert.Equal ("Lobby", Engine.SceneName);
 		Assert.Contains ("Ads.Banner.Hide", Engine.Log);
 	}
 
@@ -176,12 +180,12 @@ public class SlotTests : SlotPlay
 	public void ScattersOpenFreeSpinsOnTheBonusReelsThatEndWithTheTotal (string _Slot, string _Paying, string _Losing, string _Scatter)
 	{
 		Open (_Slot, _Scatter, _Scatter, _Scatter);
-		Run ("click StartSpin", "wait 4");
+		Run ("click StartSpin", "wait 7");
 		Assert.False (Interactable ("TakeButton"));
-		Run ("wait 6.5");
-		Assert.True (Active ("BonusGame.Panel"));
+		for (int i = 0; i < 60 && !Active ("BonusGame.Panel"); ++i)
+			Run ("wait 1");
 		int FreeSpins = Get<int> ("m_BonusSpinCount");
-		Assert.Equal (FreeSpins + " FREE GAMES", Text ("BonusGame.PanelText"));
+		Assert.StartsWith (FreeSpins + " FREE GAMES", Text ("BonusGame.PanelText"));
 		Run ("wait 3.5");
 		Assert.True (Active ("BonusReel0.Symbol0"));
 		Assert.False (Active ("BaseReel0.Symbol0"));

@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Collections.Generic;
 using TMPro;
 using UnityEngine;
 
@@ -49,7 +50,7 @@ public class CBonusGame : MonoBehaviour
 		else if (_IsBonusGameActive)
 			PanelText.text = "FREE GAMES LEFT " + m_GetBonusSpinCount ();
 		else
-			PanelText.text = m_GetBonusSpinCount () + " FREE GAMES";
+			PanelText.text = m_GetBonusSpinCount () + " FREE GAMES" + StartFreeSpins ();
 		Panel.SetActive (true);
 		if (!m_IsShowing)
 			StartCoroutine (HidePanel (_IsBonusGameActive, _IsBonusGameFinished));
@@ -72,6 +73,7 @@ public class CBonusGame : MonoBehaviour
 		m_IsShowing = false;
 		Panel.SetActive (false);
 		if (_IsBonusGameFinished) {
+			FinishFreeSpins ();
 			SetBonusVisible (false);
 		} else if (!_IsBonusGameActive) {
 			SetBonusVisible (true);
@@ -79,6 +81,26 @@ public class CBonusGame : MonoBehaviour
 			SetWinText (0);
 		}
 		m_OnHidedBonusPanel (_IsBonusGameActive, _IsBonusGameFinished);
+	}
+
+	/// <summary>What a slot does as its free spins are won; returns what the panel announces with them.</summary>
+	protected virtual string StartFreeSpins ()
+	{
+		return "";
+	}
+
+	protected virtual void FinishFreeSpins ()
+	{
+	}
+
+	/// <summary>The expanding symbol of the free spins: any paying symbol but the book.</summary>
+	protected static TType PickExpandingSymbol<TType> (TType _Book) where TType : struct, Enum
+	{
+		List<TType> Symbols = new List<TType> ();
+		foreach (TType Type in Enum.GetValues (typeof(TType)))
+			if (Convert.ToInt32 (Type) >= 0 && !Type.Equals (_Book))
+				Symbols.Add (Type);
+		return Symbols [UnityEngine.Random.Range (0, Symbols.Count)];
 	}
 
 	void SetBonusVisible (bool _IsVisible)

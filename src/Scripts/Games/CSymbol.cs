@@ -2,7 +2,7 @@ using UnityEngine;
 
 /// <summary>
 /// One cell of a reel: the symbol type it shows, what that type pays, and its look
-/// (base, grayscale or dark, with or without the won animation).
+/// (base, grayscale or dark, with or without the won animation, or showing an expanding symbol).
 /// </summary>
 public class CSymbol<TType> : MonoBehaviour where TType : struct, System.Enum
 {
@@ -15,11 +15,13 @@ public class CSymbol<TType> : MonoBehaviour where TType : struct, System.Enum
 	string m_Look = LookBase;
 	bool m_IsWonEffect;
 	EWonType m_WonType;
+	string m_ExpandedAs;
 
 	public void SetSymbol (TType _Type, CSymbolPays _Pays)
 	{
 		m_Type = _Type;
 		m_Pays = _Pays;
+		m_ExpandedAs = null;
 	}
 
 	public TType GetSymbolType ()
@@ -64,8 +66,37 @@ public class CSymbol<TType> : MonoBehaviour where TType : struct, System.Enum
 		m_Look = LookDark;
 	}
 
+	public void SetDefaultMode ()
+	{
+		m_Look = LookBase;
+	}
+
+	/// <summary>The look of this symbol's type, which an expanding symbol lends to the other cells of its reel.</summary>
+	public RuntimeAnimatorController GetAnimatorController ()
+	{
+		RuntimeAnimatorController Controller = new RuntimeAnimatorController ();
+		Controller.name = m_Type.ToString ();
+		return Controller;
+	}
+
+	public void SetBonusAnimatorController (RuntimeAnimatorController _Controller)
+	{
+		m_ExpandedAs = _Controller.name;
+	}
+
+	public void SetBaseAnimatorController ()
+	{
+		m_ExpandedAs = null;
+	}
+
+	/// <summary>Shows the symbol's own icon again, as the free spins' reels start.</summary>
+	public void SetSymbolInIcon ()
+	{
+		SetBaseAnimatorController ();
+	}
+
 	public override string ToString ()
 	{
-		return m_Type + (m_Look == LookBase ? "" : "(" + m_Look + ")") + (m_IsWonEffect ? "*" + m_WonType : "");
+		return m_Type + (m_ExpandedAs == null ? "" : "=" + m_ExpandedAs) + (m_Look == LookBase ? "" : "(" + m_Look + ")") + (m_IsWonEffect ? "*" + m_WonType : "");
 	}
 }

@@ -300,7 +300,7 @@ public class CSlotMachineBookOfRa : CSlotMachineBase
 		int ReelCount			= m_Reels.Length;
 		for(int i = 0; i < ReelCount; i++)
 		{
-			int Index					= (CheckType == ECheckPayLinesType.CPT_LeftToRight) ? i : ReelCount - 1 - i;
+			int Index					= (CheckType == ECheckPayLinesType.CPLT_FromLeftToRight) ? i : ReelCount - 1 - i;
 			int SpinOffset				= Random.Range(RandMin, RandMax);
 			if(m_IsBonusGameActive && Random.Range(0, 100) >= ChanceGetScatterInBonusGame)
 			{
@@ -1022,7 +1022,7 @@ public class CSlotMachineBookOfRa : CSlotMachineBase
 			List<CSymbolBookOfRa> ScatterIconsFromStart		= new List<CSymbolBookOfRa>();
 
 			Vector2[] Cells								= PayLinesConfig.GetLineCells(i);
-			int FirstIndex								= (CheckType == ECheckPayLinesType.CPT_LeftToRight) ? 0 : Cells.Length - 1;
+			int FirstIndex								= (CheckType == ECheckPayLinesType.CPLT_FromLeftToRight) ? 0 : Cells.Length - 1;
 			CSymbolBookOfRa PrevSymbol					= m_Symbols[(int)Cells[FirstIndex].x, (int)Cells[FirstIndex].y];
 			ESymbolTypeBookOfRa PrevSymbolType			= PrevSymbol.GetSymbolType();
 			ESymbolTypeBookOfRa CurrSymbolType			= (PrevSymbolType == ESymbolTypeBookOfRa.ST_WILD) ? ESymbolTypeBookOfRa.ST_INVALID : PrevSymbolType;
@@ -1039,7 +1039,7 @@ public class CSlotMachineBookOfRa : CSlotMachineBase
 
 			for(int j = 1; j < Cells.Length; j++)
 			{
-				int CurrIndex							= (CheckType == ECheckPayLinesType.CPT_LeftToRight) ? j : FirstIndex - j;
+				int CurrIndex							= (CheckType == ECheckPayLinesType.CPLT_FromLeftToRight) ? j : FirstIndex - j;
 				CSymbolBookOfRa CurrSymbol				= m_Symbols[(int)Cells[CurrIndex].x, (int)Cells[CurrIndex].y];
 				ESymbolTypeBookOfRa SymbolType			= CurrSymbol.GetSymbolType();
 
