@@ -10,6 +10,7 @@ public class SlotTests : SlotPlay
 	public static readonly TheoryData<string, string, string, string> Slots = new TheoryData<string, string, string, string> {
 		{ "LuckyLadysCharm", "ST_KING", "ST_TEN|ST_JACK|ST_QUEEN|ST_KING|ST_ACE", "ST_SCATTER" },
 		{ "BookOfRa", "ST_KING", "ST_TEN|ST_JACK|ST_QUEEN|ST_KING|ST_ACE", "ST_WILD" },
+		{ "BookOfRaDeluxe", "ST_KING", "ST_TEN|ST_JACK|ST_QUEEN|ST_KING|ST_ACE", "ST_WILD" },
 	};
 
 	void OpenPaying (string _Slot, string _Paying)
@@ -215,8 +216,11 @@ public class SlotTests : SlotPlay
 	[Theory, MemberData (nameof (Slots))]
 	public void AnUnfinishedBonusResumesAfterARestart (string _Slot, string _Paying, string _Losing, string _Scatter)
 	{
-		Open (_Slot, _Losing.Split ('|'));
-		Run ("click OnCheatBonusButtonClick", "wait 4");
+		Open (_Slot, _Scatter, _Scatter, _Scatter);
+		Run ("click StartSpin");
+		for (int i = 0; i < 60 && !Active ("BonusReel0.Symbol0"); ++i)
+			Run ("wait 1");
+		Run ("wait 1");
 		int Left = Get<int> ("m_BonusSpinCount");
 		Engine.Reset ();
 		Open (_Slot);

@@ -1,6 +1,5 @@
 using System;
 using System.Collections;
-using System.Collections.Generic;
 using TMPro;
 using UnityEngine;
 
@@ -91,16 +90,6 @@ public class CBonusGame : MonoBehaviour
 
 	protected virtual void FinishFreeSpins ()
 	{
-	}
-
-	/// <summary>The expanding symbol of the free spins: any paying symbol but the book.</summary>
-	protected static TType PickExpandingSymbol<TType> (TType _Book) where TType : struct, Enum
-	{
-		List<TType> Symbols = new List<TType> ();
-		foreach (TType Type in Enum.GetValues (typeof(TType)))
-			if (Convert.ToInt32 (Type) >= 0 && !Type.Equals (_Book))
-				Symbols.Add (Type);
-		return Symbols [UnityEngine.Random.Range (0, Symbols.Count)];
 	}
 
 	void SetBonusVisible (bool _IsVisible)

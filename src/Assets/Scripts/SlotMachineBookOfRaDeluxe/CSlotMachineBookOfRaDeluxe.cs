@@ -316,7 +316,7 @@ public class CSlotMachineBookOfRaDeluxe : CSlotMachineBase {
 		m_SpinedSymbolsCount = 0;
 
         for (int i = 0, reelsCount = m_Reels.Length; i < reelsCount; i++) {
-            int reelIndex = (CheckType == ECheckPayLinesType.EC_LR2L) ? i : (reelsCount - 1) - i;
+            int reelIndex = (CheckType == ECheckPayLinesType.CPLT_FromLeftToRight) ? i : (reelsCount - 1) - i;
             int sort = UnityEngine.Random.Range(RandMin, RandMax);
 
             if (m_IsBonusGameActive && UnityEngine.Random.Range(0, 100) >= ChanceGetScatterInBonusGame) {
@@ -1016,7 +1016,7 @@ public class CSlotMachineBookOfRaDeluxe : CSlotMachineBase {
 			List<CSymbolBookOfRaDeluxe> wildIcons = new List<CSymbolBookOfRaDeluxe>();
 
 			Vector2[] cells = PayLinesConfig.GetLineCells(i);
-			int firstIndex = (CheckType == ECheckPayLinesType.EC_LR2L) ? 0 : cells.Length - 1;
+			int firstIndex = (CheckType == ECheckPayLinesType.CPLT_FromLeftToRight) ? 0 : cells.Length - 1;
 			CSymbolBookOfRaDeluxe lineIcon = m_Symbols[(int)cells[firstIndex].x, (int)cells[firstIndex].y];
 			ESymbolTypeBookOfRaDeluxe prevType = lineIcon.GetSymbolType();
 			ESymbolTypeBookOfRaDeluxe lineType = (prevType == ESymbolTypeBookOfRaDeluxe.ST_WILD) ? ESymbolTypeBookOfRaDeluxe.ST_INVALID : prevType;
@@ -1030,7 +1030,7 @@ public class CSlotMachineBookOfRaDeluxe : CSlotMachineBase {
 
 			//Собираем подряд идущие одинаковые символы (с учетом WILD).
 			for (int j = 1; j < cells.Length; ++j) {
-				int cellIndex = (CheckType == ECheckPayLinesType.EC_LR2L) ? j : firstIndex - j;
+				int cellIndex = (CheckType == ECheckPayLinesType.CPLT_FromLeftToRight) ? j : firstIndex - j;
 				CSymbolBookOfRaDeluxe icon = m_Symbols[(int)cells[cellIndex].x, (int)cells[cellIndex].y];
 				ESymbolTypeBookOfRaDeluxe type = icon.GetSymbolType();
 				if (lineType != ESymbolTypeBookOfRaDeluxe.ST_INVALID && lineType != type && type != ESymbolTypeBookOfRaDeluxe.ST_WILD)

@@ -1,22 +1,8 @@
-public class CBonusGameBookOfRa : CBonusGame
+public class CBonusGameBookOfRa : CBonusGameExpanding<ESymbolTypeBookOfRa>
 {
-	CSlotMachineBookOfRa m_Slot;
-
 	public void Init (CSlotMachineBookOfRa _Slot)
 	{
-		m_Slot = _Slot;
-		Init (_Slot.OnHidedBonusPanel, _Slot.SetCurrentReel, _Slot.GetBonusSpinCount, _Slot.GetWinSum, _Slot.BonusBackgroundGroup);
-	}
-
-	protected override string StartFreeSpins ()
-	{
-		m_Slot.SetBonusIconType (PickExpandingSymbol (ESymbolTypeBookOfRa.ST_WILD));
-		m_Slot.LoadSymbolInBonusReel ();
-		return " " + m_Slot.GetBonusIconType ();
-	}
-
-	protected override void FinishFreeSpins ()
-	{
-		m_Slot.RestoreSymbolInBonusReel ();
+		Init (_Slot.OnHidedBonusPanel, _Slot.SetCurrentReel, _Slot.GetBonusSpinCount, _Slot.GetWinSum, _Slot.BonusBackgroundGroup,
+			_Slot.SetBonusIconType, _Slot.LoadSymbolInBonusReel, _Slot.RestoreSymbolInBonusReel, ESymbolTypeBookOfRa.ST_WILD);
 	}
 }
