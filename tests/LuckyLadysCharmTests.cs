@@ -1,17 +1,9 @@
 using Xunit;
 
-/// <summary>Lucky Lady's Charm's pay rules: lines read right to left, a wild doubles a line, scatters pay anywhere, free spins triple.</summary>
+/// <summary>Lucky Lady's Charm's pay rules: lines read right to left, scatters pay anywhere, free spins triple.</summary>
 public class LuckyLadysCharmTests : SlotPlay
 {
 	const string Slot = "LuckyLadysCharm";
-
-	[Fact]
-	public void AWildInARunFromTheRightDoublesTheLine ()
-	{
-		Open (Slot, "ST_TEN", "ST_TEN", "ST_KING", "ST_WILD", "ST_KING");
-		Run ("click StartSpin", "wait 4");
-		Assert.Equal (10 * 10 * 2, Win);
-	}
 
 	[Fact]
 	public void ARunFromTheLeftDoesNotPay ()

@@ -11,6 +11,7 @@ public class SlotTests : SlotPlay
 		{ "LuckyLadysCharm", "ST_KING", "ST_TEN|ST_JACK|ST_QUEEN|ST_KING|ST_ACE", "ST_SCATTER" },
 		{ "BookOfRa", "ST_KING", "ST_TEN|ST_JACK|ST_QUEEN|ST_KING|ST_ACE", "ST_WILD" },
 		{ "BookOfRaDeluxe", "ST_KING", "ST_TEN|ST_JACK|ST_QUEEN|ST_KING|ST_ACE", "ST_WILD" },
+		{ "DolphinAndPearls", "ST_KING", "ST_TEN|ST_JACK|ST_QUEEN|ST_KING|ST_ACE", "ST_SCATTER" },
 	};
 
 	void OpenPaying (string _Slot, string _Paying)

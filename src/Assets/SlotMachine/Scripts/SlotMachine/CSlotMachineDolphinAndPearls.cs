@@ -268,7 +268,7 @@ public class CSlotMachineDolphinAndPearls : CSlotMachineBase
 		int ReelCount = m_Reels.Length;
 		for (int i = 0; i < ReelCount; ++i)
 		{
-			int reelIndex = (CheckType == ECheckPayLinesType.CPLT_LEFT_TO_RIGHT ? i : ReelCount - 1 - i);
+			int reelIndex = (CheckType == ECheckPayLinesType.CPLT_FromLeftToRight ? i : ReelCount - 1 - i);
 			int spinOffset = UnityEngine.Random.Range(RandMin, RandMax);
 			if (m_IsBonusGameActive && (UnityEngine.Random.Range(0,100) >= ChanceGetScatterInBonusGame))
 				spinOffset = m_Reels[reelIndex].GetSpinOffsetWithoutScatter(spinOffset);
@@ -347,7 +347,7 @@ public class CSlotMachineDolphinAndPearls : CSlotMachineBase
 	//------------------------------------------------------------------------
 	public ESymbolTypeDolphinAndPearls GetBonusIconType()
 	{
-		return (ESymbolTypeDolphinAndPearls)m_BonusIconType;
+		return (ESymbolTypeDolphinAndPearls)(int)m_BonusIconType;
 	}
 
 	//------------------------------------------------------------------------
@@ -1021,7 +1021,7 @@ public class CSlotMachineDolphinAndPearls : CSlotMachineBase
 
 			Vector2[] line = PayLinesConfig.GetLineCells(i);
 
-			int startIndex = (CheckType == ECheckPayLinesType.CPLT_LEFT_TO_RIGHT ? 0 : line.Length - 1);
+			int startIndex = (CheckType == ECheckPayLinesType.CPLT_FromLeftToRight ? 0 : line.Length - 1);
 			bool IsFindWild = false;
 			CSymbolDolphinAndPearls symbol = m_Symbols[(int)line[startIndex].x, (int)line[startIndex].y];
 			ESymbolTypeDolphinAndPearls symbolType = symbol.GetSymbolType();
@@ -1044,7 +1044,7 @@ public class CSlotMachineDolphinAndPearls : CSlotMachineBase
 			bool IsWildChainStarted = false;
 			for (int j = 1; j < line.Length; ++j)
 			{
-				int index = (CheckType == ECheckPayLinesType.CPLT_LEFT_TO_RIGHT ? j : startIndex - j);
+				int index = (CheckType == ECheckPayLinesType.CPLT_FromLeftToRight ? j : startIndex - j);
 				CSymbolDolphinAndPearls curSymbol = m_Symbols[(int)line[index].x, (int)line[index].y];
 				ESymbolTypeDolphinAndPearls curSymbolType = curSymbol.GetSymbolType();
 
@@ -1398,7 +1398,7 @@ public class CSlotMachineDolphinAndPearls : CSlotMachineBase
 	//------------------------------------------------------------------------
 	void SetDarkColor()
 	{
-		if (m_CheatEffectType == EEffectType.ET_Blackout)
+		if (m_CheatEffectType == EEffectType.ET_Darkening)
 		{
 			foreach (CSymbolDolphinAndPearls symbol in m_Symbols)
 				symbol.SetDarkColor();
