@@ -12,6 +12,7 @@ public class SlotTests : SlotPlay
 		{ "BookOfRa", "ST_KING", "ST_TEN|ST_JACK|ST_QUEEN|ST_KING|ST_ACE", "ST_WILD" },
 		{ "BookOfRaDeluxe", "ST_KING", "ST_TEN|ST_JACK|ST_QUEEN|ST_KING|ST_ACE", "ST_WILD" },
 		{ "DolphinAndPearls", "ST_KING", "ST_TEN|ST_JACK|ST_QUEEN|ST_KING|ST_ACE", "ST_SCATTER" },
+		{ "DolphinAndPearlsDeluxe", "ST_KING", "ST_TEN|ST_JACK|ST_QUEEN|ST_KING|ST_ACE", "ST_SCATTER" },
 	};
 
 	void OpenPaying (string _Slot, string _Paying)

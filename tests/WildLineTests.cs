@@ -1,12 +1,13 @@
 using Xunit;
 
-/// <summary>A wild in a line of another symbol stands in for it and doubles the line (in the slots whose code says so).</summary>
+/// <summary>A wild in a line of another symbol, also as its first symbol, stands in for it and doubles the line (in the slots whose code says so).</summary>
 public class WildLineTests : SlotPlay
 {
 	/// <summary>The slot, its five reels (a line reads from the left, or from the right in Lucky Lady's Charm), and the win on ten lines at bet 1.</summary>
 	public static readonly TheoryData<string, string, long> Lines = new TheoryData<string, string, long> {
 		{ "LuckyLadysCharm", "ST_TEN|ST_TEN|ST_KING|ST_WILD|ST_KING", 10 * 2 * 10 },
 		{ "DolphinAndPearls", "ST_KING|ST_WILD|ST_KING|ST_TEN|ST_JACK", 10 * 2 * 10 },
+		{ "DolphinAndPearlsDeluxe", "ST_WILD|ST_KING|ST_KING|ST_TEN|ST_JACK", 10 * 2 * 10 },
 	};
 
 	[Theory, MemberData (nameof (Lines))]

@@ -1,0 +1,3 @@
+public class CSymbolDolphinAndPearlsDeluxe : CSymbol<ESymbolTypeDolphinAndPearlsDeluxe>
+{
+}

@@ -1,0 +1,17 @@
+public enum ESymbolTypeDolphinAndPearlsDeluxe
+{
+	ST_INVALID = -1,
+	ST_NINE = 0,
+	ST_TEN,
+	ST_JACK,
+	ST_QUEEN,
+	ST_KING,
+	ST_ACE,
+	ST_FISH,
+	ST_SEAHORSE,
+	ST_RAY,
+	ST_LOBSTER,
+	ST_STARFISH,
+	ST_WILD = 11,
+	ST_SCATTER,
+}
