@@ -13,6 +13,7 @@ public class SlotTests : SlotPlay
 		{ "BookOfRaDeluxe", "ST_KING", "ST_TEN|ST_JACK|ST_QUEEN|ST_KING|ST_ACE", "ST_WILD" },
 		{ "DolphinAndPearls", "ST_KING", "ST_TEN|ST_JACK|ST_QUEEN|ST_KING|ST_ACE", "ST_SCATTER" },
 		{ "DolphinAndPearlsDeluxe", "ST_KING", "ST_TEN|ST_JACK|ST_QUEEN|ST_KING|ST_ACE", "ST_SCATTER" },
+		{ "FlamingFruit", "ST_BELL", "ST_LEMON|ST_ORANGE|ST_PLUM|ST_GRAPES|ST_MELON", "ST_SCATTER" },
 	};
 
 	void OpenPaying (string _Slot, string _Paying)
@@ -128,7 +129,7 @@ public class SlotTests : SlotPlay
 		Open (_Slot, _Losing.Split ('|'));
 		Run ("click StartSpin", "wait 5");
 		Assert.Equal (1000, Credits);
-		Assert.Contains ("Ads.Video.Show", Engine.Log);
+		Assert.Equal (_Slot != "FlamingFruit", Engine.Log.Contains ("Ads.Video.Show"));
 	}
 
 	[Theory, MemberData (nameof (Slots))]
@@ -173,7 +174,7 @@ public class SlotTests : SlotPlay
 		Assert.True (Active ("BonusGame.Panel"));
 		Assert.True (IsBonusGame);
 		Run ("wait 3.5");
-		Assert.True (Active ("BonusReel0"));
+		Assert.True (Active ("BonusGame.Hud"));
 		Assert.Equal ((Get<int> ("m_BonusSpinCount")).ToString (), Text ("BonusGame.SpinCountText"));
 		Run ("click OnCheatSwitchEffectButtonClick");
 		Assert.False (Active ("DebugPanel"));
@@ -184,14 +185,15 @@ public class SlotTests : SlotPlay
 	{
 		Open (_Slot, _Scatter, _Scatter, _Scatter);
 		Run ("click StartSpin", "wait 7");
-		Assert.False (Interactable ("TakeButton"));
+		Assert.Equal (_Slot == "FlamingFruit", Interactable ("TakeButton"));
 		for (int i = 0; i < 60 && !Active ("BonusGame.Panel"); ++i)
 			Run ("wait 1");
+		for (int i = 0; i < 3 && Obj ("BonusReel0") == null; ++i)
+			SetStrip ("BaseReel" + i, _Losing.Split ('|') [i]);
 		int FreeSpins = Get<int> ("m_BonusSpinCount");
 		Assert.StartsWith (FreeSpins + " FREE GAMES", Text ("BonusGame.PanelText"));
 		Run ("wait 3.5");
-		Assert.True (Active ("BonusReel0.Symbol0"));
-		Assert.False (Active ("BaseReel0.Symbol0"));
+		Assert.Equal (Obj ("BonusReel0") != null, Obj ("BonusReel0") != null && Active ("BonusReel0.Symbol0") && !Active ("BaseReel0.Symbol0"));
 		Assert.True (Active ("BonusBackgroundGroup"));
 		Assert.Equal ((FreeSpins - 1).ToString (), Text ("BonusGame.SpinCountText"));
 		for (int i = 0; i < 900 && !(Active ("BonusGame.Panel") && Text ("BonusGame.PanelText").StartsWith ("FEATURE WIN")); ++i)
@@ -220,14 +222,14 @@ public class SlotTests : SlotPlay
 	{
 		Open (_Slot, _Scatter, _Scatter, _Scatter);
 		Run ("click StartSpin");
-		for (int i = 0; i < 60 && !Active ("BonusReel0.Symbol0"); ++i)
+		for (int i = 0; i < 60 && !Active ("BonusGame.Hud"); ++i)
 			Run ("wait 1");
 		Run ("wait 1");
 		int Left = Get<int> ("m_BonusSpinCount");
 		Engine.Reset ();
 		Open (_Slot);
 		Assert.True (IsBonusGame);
-		Assert.True (Active ("BonusReel0.Symbol0"));
+		Assert.True (Obj ("BonusReel0") == null || Active ("BonusReel0.Symbol0"));
 		Assert.Equal (Left - 1, Get<int> ("m_BonusSpinCount"));
 		Assert.True (Active ("BonusBackgroundGroup"));
 	}

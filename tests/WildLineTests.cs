@@ -8,6 +8,7 @@ public class WildLineTests : SlotPlay
 		{ "LuckyLadysCharm", "ST_TEN|ST_TEN|ST_KING|ST_WILD|ST_KING", 10 * 2 * 10 },
 		{ "DolphinAndPearls", "ST_KING|ST_WILD|ST_KING|ST_TEN|ST_JACK", 10 * 2 * 10 },
 		{ "DolphinAndPearlsDeluxe", "ST_WILD|ST_KING|ST_KING|ST_TEN|ST_JACK", 10 * 2 * 10 },
+		{ "FlamingFruit", "ST_BELL|ST_WILD|ST_BELL|ST_LEMON|ST_ORANGE", 15 * 2 * 10 },
 	};
 
 	[Theory, MemberData (nameof (Lines))]

@@ -15,7 +15,7 @@ public class CSlotMachineFlamingFruit : CSlotMachineBase
     public static int LabelOnSymbol = 5;
 
     public long DefaultCredits = 1000;
-    public ECheckPayLinesType CheckType = ECheckPayLinesType.CPLT_LEFT_TO_RIGHT;
+    public ECheckPayLinesType CheckType = ECheckPayLinesType.CPLT_FromLeftToRight;
     public float SpinSpeed = 0.5f;
     public float SpinTime = 2.0f;
     public int DefaultBetIndex = 0;
@@ -282,7 +282,7 @@ public class CSlotMachineFlamingFruit : CSlotMachineBase
         int reelsCount = m_Reels.Length;
         for (int i = 0; i < reelsCount; ++i)
         {
-            int index = (CheckType == ECheckPayLinesType.CPLT_LEFT_TO_RIGHT) ? i : reelsCount - 1 - i;
+            int index = (CheckType == ECheckPayLinesType.CPLT_FromLeftToRight) ? i : reelsCount - 1 - i;
             int offset = UnityEngine.Random.Range(RandMin, RandMax);
             if (m_IsBonusGameActive && UnityEngine.Random.Range(0, 100) >= ChanceGetScatterInBonusGame)
                 offset = m_Reels[index].GetSpinOffsetWithoutScatter(offset);
@@ -953,7 +953,7 @@ public class CSlotMachineFlamingFruit : CSlotMachineBase
             List<CSymbolFlamingFruit> wildLineSymbol = new List<CSymbolFlamingFruit>();
 
             Vector2[] cells = PayLinesConfig.GetLineCells(j);
-            int index = (CheckType == ECheckPayLinesType.CPLT_LEFT_TO_RIGHT) ? 0 : cells.Length - 1;
+            int index = (CheckType == ECheckPayLinesType.CPLT_FromLeftToRight) ? 0 : cells.Length - 1;
             bool hasWild = false;
             CSymbolFlamingFruit lastSymbol = m_Symbols[(int)cells[index].x, (int)cells[index].y];
             ESymbolTypeFlamingFruit lastSymbolType = lastSymbol.GetSymbolType();
@@ -972,7 +972,7 @@ public class CSlotMachineFlamingFruit : CSlotMachineBase
             bool isWildComnbinationNotStoped = false;
             for (int i = 1; i < cells.Length; ++i)
             {
-                int newIndex = (CheckType == ECheckPayLinesType.CPLT_LEFT_TO_RIGHT) ? i : index - i;
+                int newIndex = (CheckType == ECheckPayLinesType.CPLT_FromLeftToRight) ? i : index - i;
                 CSymbolFlamingFruit symbol = m_Symbols[(int)cells[newIndex].x, (int)cells[newIndex].y];
                 ESymbolTypeFlamingFruit symbolType = symbol.GetSymbolType();
 
@@ -1036,6 +1036,7 @@ public class CSlotMachineFlamingFruit : CSlotMachineBase
             {
                 float effectTime = WonEffectTime;
                 EWonType wonType = EWonType.WT_BASE;
+                if (activeSymbolType == ESymbolTypeFlamingFruit.ST_INVALID) activeSymbolType = ESymbolTypeFlamingFruit.ST_WILD;
                 AudioClip audio = IconsWonShort[(int)activeSymbolType];
 
                 if (iconCount > ShortWonEffectIconCount && iconCount < ExtraWonEffectIconCount)

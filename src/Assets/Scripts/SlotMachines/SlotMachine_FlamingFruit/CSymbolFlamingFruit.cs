@@ -1,0 +1,3 @@
+public class CSymbolFlamingFruit : CSymbol<ESymbolTypeFlamingFruit>
+{
+}

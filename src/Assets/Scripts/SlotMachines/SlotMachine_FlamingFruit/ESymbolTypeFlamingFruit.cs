@@ -1,0 +1,17 @@
+public enum ESymbolTypeFlamingFruit
+{
+	ST_INVALID = -1,
+	ST_CHERRY = 0,
+	ST_LEMON,
+	ST_ORANGE,
+	ST_PLUM,
+	ST_GRAPES,
+	ST_MELON,
+	ST_BELL,
+	ST_STAR,
+	ST_SEVEN,
+	ST_BAR,
+	ST_CLOVER,
+	ST_WILD = 11,
+	ST_SCATTER,
+}
