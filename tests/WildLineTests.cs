@@ -1,6 +1,9 @@
 using Xunit;
 
-/// <summary>A wild in a line of another symbol, also as its first symbol, stands in for it and doubles the line (in the slots whose code says so).</summary>
+/// <summary>
+/// A wild in a line of another symbol, also as its first symbol, stands in for it and doubles the line (in the slots
+/// whose code says so); a line of wilds alone pays the wild's own cost, not doubled, where the code says so.
+/// </summary>
 public class WildLineTests : SlotPlay
 {
 	/// <summary>The slot, its five reels (a line reads from the left, or from the right in Lucky Lady's Charm), and the win on ten lines at bet 1.</summary>
@@ -9,10 +12,12 @@ public class WildLineTests : SlotPlay
 		{ "DolphinAndPearls", "ST_KING|ST_WILD|ST_KING|ST_TEN|ST_JACK", 10 * 2 * 10 },
 		{ "DolphinAndPearlsDeluxe", "ST_WILD|ST_KING|ST_KING|ST_TEN|ST_JACK", 10 * 2 * 10 },
 		{ "FlamingFruit", "ST_BELL|ST_WILD|ST_BELL|ST_LEMON|ST_ORANGE", 15 * 2 * 10 },
+		{ "GryphonTreasuresDeluxe", "ST_KING|ST_WILD|ST_KING|ST_TEN|ST_JACK", 10 * 2 * 10 },
+		{ "GryphonTreasuresDeluxe", "ST_WILD|ST_WILD|ST_WILD|ST_TEN|ST_JACK", 250 * 10 },
 	};
 
 	[Theory, MemberData (nameof (Lines))]
-	public void AWildInALineDoublesIt (string _Slot, string _Reels, long _Win)
+	public void AWildDoublesALineOfAnotherSymbol (string _Slot, string _Reels, long _Win)
 	{
 		Open (_Slot, _Reels.Split ('|'));
 		Run ("click StartSpin", "wait 4");

@@ -11,7 +11,7 @@ using CodeStage.AntiCheat.ObscuredTypes;
 public class CSlotMachineGryphonTreasuresDeluxe : CSlotMachineBase
 {
 	//editor Settings
-	public ECheckPayLinesType CheckType = ECheckPayLinesType.CPLT_LEFT_TO_RIGHT;
+	public ECheckPayLinesType CheckType = ECheckPayLinesType.CPLT_FromLeftToRight;
 	public int DefaultBetIndex = 0;
 	public CReelGryphonTreasuresDeluxe[] BaseReel;
 	public CReelGryphonTreasuresDeluxe[] BonusReel;
@@ -266,7 +266,7 @@ public class CSlotMachineGryphonTreasuresDeluxe : CSlotMachineBase
 
 		m_SpinedSymbolsCount = 0;
         for (int i = 0, cnt = m_Reels.Length; i < cnt; i++) {
-			int k = CheckType == ECheckPayLinesType.CPLT_LEFT_TO_RIGHT ? i : cnt - 1 - i;
+			int k = CheckType == ECheckPayLinesType.CPLT_FromLeftToRight ? i : cnt - 1 - i;
 			var offset = UnityEngine.Random.Range (RandMin, RandMax);
 			if (m_IsBonusGameActive && UnityEngine.Random.Range(0, 100) >= ChanceGetScatterInBonusGame)
 				offset = m_Reels[k].GetSpinOffsetWithoutScatter(offset);
@@ -902,7 +902,7 @@ public class CSlotMachineGryphonTreasuresDeluxe : CSlotMachineBase
 			List<CSymbolGryphonTreasuresDeluxe> wildSymbols = new List<CSymbolGryphonTreasuresDeluxe> ();
 
 			Vector2[] payLine = PayLinesConfig.GetLineCells (i);
-			int trueIndex = CheckType == ECheckPayLinesType.CPLT_LEFT_TO_RIGHT ? 0 : payLine.Length - 1;
+			int trueIndex = CheckType == ECheckPayLinesType.CPLT_FromLeftToRight ? 0 : payLine.Length - 1;
 			bool wildFlag = false;
 			CSymbolGryphonTreasuresDeluxe symbol = m_Symbols [(int)payLine [trueIndex].x, (int)payLine [trueIndex].y];
 			ESymbolTypeGryphonTreasuresDeluxe firstType = symbol.GetSymbolType();
@@ -923,7 +923,7 @@ public class CSlotMachineGryphonTreasuresDeluxe : CSlotMachineBase
 			bool hasWildSequence = false;
 			ESymbolTypeGryphonTreasuresDeluxe lastIterationType = ESymbolTypeGryphonTreasuresDeluxe.ST_WILD;
 			for (int j = 1; j < payLine.Length; j++) {
-				int k = CheckType == ECheckPayLinesType.CPLT_LEFT_TO_RIGHT ? j : trueIndex - j;
+				int k = CheckType == ECheckPayLinesType.CPLT_FromLeftToRight ? j : trueIndex - j;
 				CSymbolGryphonTreasuresDeluxe newSymbol = m_Symbols [(int)payLine [k].x, (int)payLine [k].y];
 				ESymbolTypeGryphonTreasuresDeluxe newType = newSymbol.GetSymbolType ();
 				if (newType == ESymbolTypeGryphonTreasuresDeluxe.ST_SCATTER ||
@@ -1216,7 +1216,7 @@ public class CSlotMachineGryphonTreasuresDeluxe : CSlotMachineBase
 
 	private void SetDarkColor ()
     {
-		if (m_CheatEffectType == EEffectType.ET_DarkOpacity) {
+		if (m_CheatEffectType == EEffectType.ET_Darkening) {
 			foreach (CSymbolGryphonTreasuresDeluxe symb in m_Symbols)
 				symb.SetDarkColor();
 		}
