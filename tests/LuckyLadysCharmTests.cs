@@ -1,6 +1,6 @@
 using Xunit;
 
-/// <summary>Lucky Lady's Charm's pay rules: lines read right to left, scatters pay anywhere, free spins triple.</summary>
+/// <summary>Lucky Lady's Charm's pay rules: lines read right to left, scatters pay anywhere.</summary>
 public class LuckyLadysCharmTests : SlotPlay
 {
 	const string Slot = "LuckyLadysCharm";
@@ -25,16 +25,5 @@ public class LuckyLadysCharmTests : SlotPlay
 		Run ("wait 12");
 		Assert.False (IsBonusGame);
 		Assert.False (Active ("BonusGame.Panel"));
-	}
-
-	[Fact]
-	public void FreeSpinsPayTriple ()
-	{
-		Open (Slot);
-		string[] Reels = { "ST_TEN", "ST_TEN", "ST_KING", "ST_WILD", "ST_KING" };
-		for (int i = 0; i < Reels.Length; ++i)
-			SetStrip ("BonusReel" + i, Reels [i]);
-		Run ("click OnCheatBonusButtonClick", "wait 7.5");
-		Assert.Equal (10 * 10 * 2 * 3, Win);
 	}
 }

@@ -15,6 +15,7 @@ public class SlotTests : SlotPlay
 		{ "DolphinAndPearlsDeluxe", "ST_KING", "ST_TEN|ST_JACK|ST_QUEEN|ST_KING|ST_ACE", "ST_SCATTER" },
 		{ "FlamingFruit", "ST_BELL", "ST_LEMON|ST_ORANGE|ST_PLUM|ST_GRAPES|ST_MELON", "ST_SCATTER" },
 		{ "GryphonTreasuresDeluxe", "ST_KING", "ST_TEN|ST_JACK|ST_QUEEN|ST_KING|ST_ACE", "ST_SCATTER" },
+		{ "PharaohsGold2", "ST_KING", "ST_TEN|ST_JACK|ST_QUEEN|ST_KING|ST_ACE", "ST_SCATTER" },
 	};
 
 	void OpenPaying (string _Slot, string _Paying)

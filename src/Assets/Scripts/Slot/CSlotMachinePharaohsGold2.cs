@@ -308,7 +308,7 @@ public class CSlotMachinePharaohsGold2 : CSlotMachineBase
         int reelsCount = m_Reels.Length;
         for (int i = 0; i < reelsCount; i++)
         {
-            int index = CheckType == ECheckPayLinesType.CPLT_LeftToRight ? i : reelsCount - 1 - i; // Индекс барабана в зависимости от направления проверки линий
+            int index = CheckType == ECheckPayLinesType.CPLT_FromLeftToRight ? i : reelsCount - 1 - i; // Индекс барабана в зависимости от направления проверки линий
             int startSpinOffset = UnityEngine.Random.Range(RandMin, RandMax); // Рандомное смещение при остановке барабанов
             if (m_IsBonusGameActive && UnityEngine.Random.Range(0, 100) >= ChanceGetScatterInBonusGame)
             {
@@ -1249,7 +1249,7 @@ public class CSlotMachinePharaohsGold2 : CSlotMachineBase
             List<CSymbolPharaohsGold2> wildSymbols = new List<CSymbolPharaohsGold2>();
 
             Vector2[] lineCells = PayLinesConfig.GetLineCells(lineIndex); // Получаем все ячейки для линии
-            int iFirst = CheckType == ECheckPayLinesType.CPLT_LeftToRight ? 0 : (lineCells.Length - 1);
+            int iFirst = CheckType == ECheckPayLinesType.CPLT_FromLeftToRight ? 0 : (lineCells.Length - 1);
 
             bool symbolIsWild = false; // Выключен флаг преобразования иконки в тип Wild
             CSymbolPharaohsGold2 firstSymbol = m_Symbols[(int)lineCells[iFirst].x, (int)lineCells[iFirst].y]; // Получаем первый символ в линии и получаем его тип
@@ -1275,7 +1275,7 @@ public class CSlotMachinePharaohsGold2 : CSlotMachineBase
             ESymbolTypePharaohsGold2 beforeSymbolType = ESymbolTypePharaohsGold2.ST_WILD;
             for (int i = 1; i < lineCells.Length; i++)
             {
-                int iCurrent = CheckType == ECheckPayLinesType.CPLT_LeftToRight ? i : (iFirst - i);
+                int iCurrent = CheckType == ECheckPayLinesType.CPLT_FromLeftToRight ? i : (iFirst - i);
                 CSymbolPharaohsGold2 currentSymbol = m_Symbols[(int)lineCells[iCurrent].x, (int)lineCells[iCurrent].y];
                 ESymbolTypePharaohsGold2 currentID = currentSymbol.GetSymbolType();
                 if ((currentID == ESymbolTypePharaohsGold2.ST_SCATTER || symbolType == ESymbolTypePharaohsGold2.ST_SCATTER) ||

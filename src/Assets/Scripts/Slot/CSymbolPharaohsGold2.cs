@@ -1,0 +1,3 @@
+public class CSymbolPharaohsGold2 : CSymbol<ESymbolTypePharaohsGold2>
+{
+}

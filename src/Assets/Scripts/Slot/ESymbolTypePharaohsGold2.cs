@@ -1,0 +1,17 @@
+public enum ESymbolTypePharaohsGold2
+{
+	ST_INVALID = -1,
+	ST_NINE = 0,
+	ST_TEN,
+	ST_JACK,
+	ST_QUEEN,
+	ST_KING,
+	ST_ACE,
+	ST_ANKH,
+	ST_EYE,
+	ST_SCARAB,
+	ST_SPHINX,
+	ST_PHARAOH,
+	ST_WILD = 11,
+	ST_SCATTER,
+}
