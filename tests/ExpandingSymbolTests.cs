@@ -7,7 +7,7 @@ using Xunit;
 /// <summary>The book slots' own: in free spins the expanding symbol covers the reels that hold it and pays on every line.</summary>
 public class ExpandingSymbolTests : SlotPlay
 {
-	public static readonly TheoryData<string> Slots = new TheoryData<string> { "BookOfRa", "BookOfRaDeluxe" };
+	public static readonly TheoryData<string> Slots = new TheoryData<string> { "BookOfRa", "BookOfRaDeluxe", "PoseidonsTreasures" };
 
 	[Theory, MemberData (nameof (Slots))]
 	public void TheExpandingSymbolPaysOnEveryLineInFreeSpinsAndIsUndoneAfterwards (string _Slot)
@@ -17,7 +17,7 @@ public class ExpandingSymbolTests : SlotPlay
 		MonoBehaviour Reel0 = Obj ("BonusReel0").GetComponents<MonoBehaviour> () [0];
 		Type SymbolType = Reel0.GetType ().GetField ("Strip").FieldType.GetElementType ();
 		string Expanding = Enum.ToObject (SymbolType, Get<int> ("m_BonusIconType")).ToString ();
-		List<string> Others = new List<string> { "ST_TEN", "ST_JACK", "ST_QUEEN", "ST_KING", "ST_ACE", "ST_SCARAB" };
+		List<string> Others = new List<string> { "ST_TEN", "ST_JACK", "ST_QUEEN", "ST_KING", "ST_ACE" };
 		Others.Remove (Expanding);
 		string Reel = Expanding + "," + Others [0] + "," + Others [1];
 		string[] Strips = { Reel, Others [2], Reel, Others [3], Reel };

@@ -16,6 +16,7 @@ public class SlotTests : SlotPlay
 		{ "FlamingFruit", "ST_BELL", "ST_LEMON|ST_ORANGE|ST_PLUM|ST_GRAPES|ST_MELON", "ST_SCATTER" },
 		{ "GryphonTreasuresDeluxe", "ST_KING", "ST_TEN|ST_JACK|ST_QUEEN|ST_KING|ST_ACE", "ST_SCATTER" },
 		{ "PharaohsGold2", "ST_KING", "ST_TEN|ST_JACK|ST_QUEEN|ST_KING|ST_ACE", "ST_SCATTER" },
+		{ "PoseidonsTreasures", "ST_KING", "ST_TEN|ST_JACK|ST_QUEEN|ST_KING|ST_ACE", "ST_WILD" },
 	};
 
 	void OpenPaying (string _Slot, string _Paying)

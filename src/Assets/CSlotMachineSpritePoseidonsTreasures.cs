@@ -1511,7 +1511,7 @@ public class CSlotMachinePoseidonsTreasures : CSlotMachineBase
 
     private void SetDarkColor()
     {
-        if (m_CheatEffectType == EEffectType.ET_DarkColor)
+        if (m_CheatEffectType == EEffectType.ET_Darkening)
             foreach (CSymbolPoseidonsTreasures Icon in m_Symbols)
                 Icon.SetDarkColor();
 
