@@ -51,7 +51,7 @@ public static class SlotScene
 			string Name = (IsSlot ? "" : _Owner.name + ".") + Field.Name.Replace ("m_", "");
 			if (Fields [Field.Name] != null)
 				Field.SetValue (_Owner, Fields [Field.Name].ToObject (Field.FieldType));
-			else if (Field.GetValue (_Owner) == null)
+			else if (Field.GetValue (_Owner) == null || Field.GetValue (_Owner) is List<AudioClip> && ((List<AudioClip>)Field.GetValue (_Owner)).Count == 0)
 				Field.SetValue (_Owner, Make (Field.FieldType, Name, IsSlot || Field.FieldType != typeof(GameObject) ? Parent : null));
 			if (!IsSlot && Field.FieldType == typeof(GameObject))
 				Parent = (GameObject)Field.GetValue (_Owner);

@@ -17,6 +17,7 @@ public class SlotTests : SlotPlay
 		{ "GryphonTreasuresDeluxe", "ST_KING", "ST_TEN|ST_JACK|ST_QUEEN|ST_KING|ST_ACE", "ST_SCATTER" },
 		{ "PharaohsGold2", "ST_KING", "ST_TEN|ST_JACK|ST_QUEEN|ST_KING|ST_ACE", "ST_SCATTER" },
 		{ "PoseidonsTreasures", "ST_KING", "ST_TEN|ST_JACK|ST_QUEEN|ST_KING|ST_ACE", "ST_WILD" },
+		{ "WildAfrica", "ST_KING", "ST_TEN|ST_JACK|ST_QUEEN|ST_KING|ST_ACE", "ST_SCATTER" },
 	};
 
 	void OpenPaying (string _Slot, string _Paying)

@@ -14,6 +14,7 @@ public class WildLineTests : SlotPlay
 		{ "FlamingFruit", "ST_BELL|ST_WILD|ST_BELL|ST_LEMON|ST_ORANGE", 15 * 2 * 10 },
 		{ "GryphonTreasuresDeluxe", "ST_KING|ST_WILD|ST_KING|ST_TEN|ST_JACK", 10 * 2 * 10 },
 		{ "GryphonTreasuresDeluxe", "ST_WILD|ST_WILD|ST_WILD|ST_TEN|ST_JACK", 250 * 10 },
+		{ "WildAfrica", "ST_KING|ST_WILD|ST_KING|ST_TEN|ST_JACK", 10 * 2 * 10 },
 	};
 
 	[Theory, MemberData (nameof (Lines))]
