@@ -7,6 +7,7 @@ public class FreeSpinTests : SlotPlay
 	public static readonly TheoryData<string, string, long> Spins = new TheoryData<string, string, long> {
 		{ "LuckyLadysCharm", "ST_TEN|ST_TEN|ST_KING|ST_WILD|ST_KING", 10 * 2 * 3 * 10 },
 		{ "PharaohsGold2", "ST_KING|ST_WILD|ST_KING|ST_TEN|ST_JACK", 10 * 2 * 3 * 10 },
+		{ "WildNightHunter", "ST_KING|ST_WILD|ST_KING|ST_TEN|ST_JACK", 10 * 2 * 3 * 10 },
 	};
 
 	[Theory, MemberData (nameof (Spins))]

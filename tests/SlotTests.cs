@@ -18,6 +18,7 @@ public class SlotTests : SlotPlay
 		{ "PharaohsGold2", "ST_KING", "ST_TEN|ST_JACK|ST_QUEEN|ST_KING|ST_ACE", "ST_SCATTER" },
 		{ "PoseidonsTreasures", "ST_KING", "ST_TEN|ST_JACK|ST_QUEEN|ST_KING|ST_ACE", "ST_WILD" },
 		{ "WildAfrica", "ST_KING", "ST_TEN|ST_JACK|ST_QUEEN|ST_KING|ST_ACE", "ST_SCATTER" },
+		{ "WildNightHunter", "ST_KING", "ST_TEN|ST_JACK|ST_QUEEN|ST_KING|ST_ACE", "ST_SCATTER" },
 	};
 
 	void OpenPaying (string _Slot, string _Paying)

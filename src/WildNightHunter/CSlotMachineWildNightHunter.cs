@@ -1694,7 +1694,7 @@ public class CSlotMachineWildNightHunter : CSlotMachineBase
     //Устанавливает тусклый цвет элементам панели слотов
     private void SetDarkColor()
     {
-        if (m_CheatEffectType == EEffectType.ET_Darkend)
+        if (m_CheatEffectType == EEffectType.ET_Darkening)
         {
             foreach (CSymbolWildNightHunter icon in m_Symbols)
             {

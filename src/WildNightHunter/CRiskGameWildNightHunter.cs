@@ -1,0 +1,7 @@
+public class CRiskGameWildNightHunter : CRiskGame
+{
+	public void Init (CSlotMachineWildNightHunter _Slot)
+	{
+		Init (_Slot.OnRiskGameCardSelected, _Slot.OnRiskGameFinished, _Slot.OnRiskGameHided, _Slot.GetWinSum);
+	}
+}

@@ -1,0 +1,10 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+public class CWonLineWildNightHunter : CWonLine<CSymbolWildNightHunter, ESymbolTypeWildNightHunter>
+{
+	public CWonLineWildNightHunter (long _Cost, CPayLine _PayLine, List<int> _CellIndexes, List<CSymbolWildNightHunter> _Symbols, float _ShowTime, EWonType _Type, AudioSource _Audio, AudioClip _Clip)
+		: base (_Cost, _PayLine, _CellIndexes, _Symbols, _ShowTime, _Type, _Audio, _Clip)
+	{
+	}
+}
