@@ -16,7 +16,7 @@ using UnityEngine.UI;
 /// </summary>
 public static class SlotScene
 {
-	/// <summary>What the scene has hidden until the slot shows it.</summary>
+	/// <summary>What the scene has hidden until the slot shows it (a data file's HiddenAtStart names more).</summary>
 	static readonly string[] HiddenAtStart = { "StopSpinButton", "AutoButton", "StopAutoButton", "TakeButton", "RiskButton", "CloseRiskButton", "DebugPanel", "m_MenuInfo", "GameOverMenu", "TournamentOverMenu" };
 	const int PlaceholderClipsCount = 15;
 	const int RiskCardsCount = 4;
@@ -55,7 +55,7 @@ public static class SlotScene
 				Field.SetValue (_Owner, Make (Field.FieldType, Name, IsSlot || Field.FieldType != typeof(GameObject) ? Parent : null));
 			if (!IsSlot && Field.FieldType == typeof(GameObject))
 				Parent = (GameObject)Field.GetValue (_Owner);
-			if (Array.IndexOf (HiddenAtStart, Field.Name) >= 0)
+			if (Array.IndexOf (HiddenAtStart, Field.Name) >= 0 || s_Data ["HiddenAtStart"] != null && s_Data ["HiddenAtStart"].ToObject<List<string>> ().Contains (Field.Name))
 				Show (Field.GetValue (_Owner), false);
 		}
 	}
@@ -87,8 +87,12 @@ public static class SlotScene
 		}
 		if (_Type.IsArray && typeof(MonoBehaviour).IsAssignableFrom (_Type.GetElementType ()))
 			return Reels (_Type.GetElementType (), _Name, _Parent);
+		if (_Type == typeof(Transform))
+			return Scenes.Make (_Name, _Parent).transform;
+		if (_Type == typeof(GameObject) && _Name.EndsWith ("Prefab"))
+			return Scenes.Make (_Name, s_Prefabs);
 		if (_Type == typeof(GameObject)) {
-			GameObject Go = _Name.EndsWith ("Audio") ? Scenes.Make (_Name, _Parent) : Scenes.Panel (_Name, _Parent);
+			GameObject Go = _Name.EndsWith ("Audio") || _Name.EndsWith ("GameObject") ? Scenes.Make (_Name, _Parent) : Scenes.Panel (_Name, _Parent);
 			Go.AddComponent<AudioSource> ();
 			return Go;
 		}
@@ -148,10 +152,13 @@ public static class SlotScene
 		return Reels;
 	}
 
+	/// <summary>The pay lines of the data file; none where the slot builds its own.</summary>
 	static CPayLineConfig PayLines (string _Name, GameObject _Parent)
 	{
-		CPayLineConfig Config = Scenes.Add<CPayLineConfig> (_Name, _Parent);
 		JArray Lines = (JArray)s_Data ["Lines"];
+		if (Lines == null)
+			return null;
+		CPayLineConfig Config = Scenes.Add<CPayLineConfig> (_Name, _Parent);
 		Config.LinesCount = Lines.Count;
 		Config.CurrentMaxLinesCount = Lines.Count;
 		for (int Line = 0; Line < Lines.Count; ++Line) {

@@ -6,7 +6,7 @@ using Xunit;
 /// <summary>The jobs every slot machine offers (shared/SLOT-JOBS.md): one [Theory] a job, a row a slot.</summary>
 public class SlotTests : SlotPlay
 {
-	/// <summary>Each slot with a symbol that pays five in a row, five reels' symbols that pay nothing together, its scatter.</summary>
+	/// <summary>Each slot with the strip a reel needs to pay five in a row, five reels' symbols that pay nothing together, and its scatter.</summary>
 	public static readonly TheoryData<string, string, string, string> Slots = new TheoryData<string, string, string, string> {
 		{ "LuckyLadysCharm", "ST_KING", "ST_TEN|ST_JACK|ST_QUEEN|ST_KING|ST_ACE", "ST_SCATTER" },
 		{ "BookOfRa", "ST_KING", "ST_TEN|ST_JACK|ST_QUEEN|ST_KING|ST_ACE", "ST_WILD" },
@@ -19,7 +19,11 @@ public class SlotTests : SlotPlay
 		{ "PoseidonsTreasures", "ST_KING", "ST_TEN|ST_JACK|ST_QUEEN|ST_KING|ST_ACE", "ST_WILD" },
 		{ "WildAfrica", "ST_KING", "ST_TEN|ST_JACK|ST_QUEEN|ST_KING|ST_ACE", "ST_SCATTER" },
 		{ "WildNightHunter", "ST_KING", "ST_TEN|ST_JACK|ST_QUEEN|ST_KING|ST_ACE", "ST_SCATTER" },
+		{ "Simba", "ST_KING,ST_TEN,ST_JACK", "ST_TEN|ST_JACK|ST_QUEEN|ST_KING|ST_ACE", "ST_SCATTER" },
 	};
+
+	/// <summary>What a spin takes from the credits: the bet text (bet × lines, or × the ways level's coefficient).</summary>
+	long Bet { get { return long.Parse (Text ("BetText")); } }
 
 	void OpenPaying (string _Slot, string _Paying)
 	{
@@ -31,7 +35,7 @@ public class SlotTests : SlotPlay
 	{
 		OpenPaying (_Slot, _Paying);
 		Run ("click StartSpin", "wait 1");
-		Assert.Equal (990, Credits);
+		Assert.Equal (1000 - Bet, Credits);
 		Assert.False (Interactable ("SpinButton"));
 		Run ("wait 1.5");
 		Assert.True (Active ("StopSpinButton"));
@@ -58,11 +62,12 @@ public class SlotTests : SlotPlay
 		Run ("click StartSpin", "wait 4");
 		long Won = Win;
 		Run ("click OnTakeButtonClick");
-		Assert.Equal (990 + Won, Credits);
+		Assert.Equal (1000 - Bet + Won, Credits);
 		Assert.Equal (0, Win);
 		Assert.False (Active ("TakeButton"));
+		long Taken = Credits;
 		Engine.Reset ();
-		Assert.Equal (990 + Won, ObscuredPrefs.GetLong ("Credits"));
+		Assert.Equal (Taken, ObscuredPrefs.GetLong ("Credits"));
 	}
 
 	static int Rank (string _Card)
@@ -96,22 +101,23 @@ public class SlotTests : SlotPlay
 	[Theory, MemberData (nameof (Slots))]
 	public void BetAndLinesStepWhileTheCreditsCoverThem (string _Slot, string _Paying, string _Losing, string _Scatter)
 	{
-		ObscuredPrefs.SetLong ("Credits", 25);
+		bool Ways = _Slot == "Simba";
+		ObscuredPrefs.SetLong ("Credits", Ways ? 60 : 25);
 		Open (_Slot);
-		Assert.Equal ("10", Text ("LinesText"));
+		Assert.Equal (Ways ? "243" : "10", Text ("LinesText"));
 		Assert.False (Interactable ("DecBetLineButton"));
-		Assert.False (Interactable ("IncLinesButton"));
+		Assert.False (Interactable (Ways ? "IncLinesLevelButton" : "IncLinesButton"));
 		Assert.True (Interactable ("IncBetLineButton"));
 		Run ("click IncBetLine", "wait 0.5");
-		Assert.Equal ("20", Text ("BetText"));
+		Assert.Equal (Ways ? "50" : "20", Text ("BetText"));
 		Assert.True (Interactable ("DecBetLineButton"));
 		Assert.False (Interactable ("IncBetLineButton"));
-		Run ("click DecActivePayLines", "wait 0.5");
-		Assert.Equal ("9", Text ("LinesText"));
-		Assert.Equal ("18", Text ("BetText"));
-		Assert.True (Interactable ("IncLinesButton"));
+		Run (Ways ? "click DecActiveLinesLevel" : "click DecActivePayLines", "wait 0.5");
+		Assert.Equal (Ways ? "81" : "9", Text ("LinesText"));
+		Assert.Equal (Ways ? "30" : "18", Text ("BetText"));
+		Assert.True (Interactable (Ways ? "IncLinesLevelButton" : "IncLinesButton"));
 		Run ("click DecBetLine", "wait 0.5");
-		Assert.Equal ("9", Text ("BetText"));
+		Assert.Equal (Ways ? "15" : "9", Text ("BetText"));
 	}
 
 	[Theory, MemberData (nameof (Slots))]
@@ -218,7 +224,7 @@ public class SlotTests : SlotPlay
 		long Won = Win;
 		Engine.Reset ();
 		Open (_Slot);
-		Assert.Equal (990 + Won, Credits);
+		Assert.Equal (1000 - Bet + Won, Credits);
 		Assert.Equal (0, Win);
 	}
 

@@ -7,23 +7,28 @@ using UnityEngine;
 /// </summary>
 public class CWonLine<TSymbol, TType> where TSymbol : CSymbol<TType> where TType : struct, System.Enum
 {
-	long m_Cost;
-	CPayLine m_PayLine;
-	List<int> m_CellIndexes;
-	List<TSymbol> m_Symbols;
+	public long m_ScoreValue;
+	public CPayLine m_PayLine;
+	public List<int> m_OutLineCells;
+	public List<TSymbol> m_Symbols;
+	public EWonType m_WonType;
 	float m_ShowTime;
-	EWonType m_Type;
 	AudioSource m_Audio;
 	AudioClip m_Clip;
 
 	public CWonLine (long _Cost, CPayLine _PayLine, List<int> _CellIndexes, List<TSymbol> _Symbols, float _ShowTime, EWonType _Type, AudioSource _Audio, AudioClip _Clip)
 	{
-		m_Cost = _Cost;
+		Init (_Cost, _PayLine, _CellIndexes, _Symbols, _ShowTime, _Type, _Audio, _Clip);
+	}
+
+	protected void Init (long _Cost, CPayLine _PayLine, List<int> _CellIndexes, List<TSymbol> _Symbols, float _ShowTime, EWonType _Type, AudioSource _Audio, AudioClip _Clip)
+	{
+		m_ScoreValue = _Cost;
 		m_PayLine = _PayLine;
-		m_CellIndexes = _CellIndexes;
+		m_OutLineCells = _CellIndexes;
 		m_Symbols = _Symbols;
 		m_ShowTime = _ShowTime;
-		m_Type = _Type;
+		m_WonType = _Type;
 		m_Audio = _Audio;
 		m_Clip = _Clip;
 	}
@@ -35,18 +40,18 @@ public class CWonLine<TSymbol, TType> where TSymbol : CSymbol<TType> where TType
 
 	public bool IsScatter ()
 	{
-		return m_Type == EWonType.WT_SCATTER;
+		return m_WonType == EWonType.WT_SCATTER;
 	}
 
 	public void ShowWonEffect (bool _IsFirstTime)
 	{
 		m_PayLine.SetLabelBaseColor ();
-		m_PayLine.ShowOutLines (m_CellIndexes, m_Cost);
+		m_PayLine.ShowOutLines (m_OutLineCells, m_ScoreValue);
 		foreach (TSymbol Symbol in m_Symbols) {
 			Symbol.SetBaseColor ();
-			Symbol.ShowWonEffect (m_Type);
+			Symbol.ShowWonEffect (m_WonType);
 		}
-		if (_IsFirstTime || m_Type == EWonType.WT_BONUS)
+		if (_IsFirstTime || m_WonType == EWonType.WT_BONUS)
 			m_Audio.PlayOneShot (m_Clip);
 	}
 

@@ -357,7 +357,7 @@ public class CSlotMachineSimba : CSlotMachineBase
         int reelIndex;
         for (int i = 0; i < reelsCount; ++i)
         {
-            reelIndex = CheckType == ECheckPayLinesType.CPLT_OnLeft ? i : reelsCount - 1 - i;
+            reelIndex = CheckType == ECheckPayLinesType.CPLT_FromLeftToRight ? i : reelsCount - 1 - i;
             int spinOffset = UnityEngine.Random.Range(RandMin, RandMax);
 
             if (m_IsBonusGameActive && UnityEngine.Random.Range(0, 100) >= ChanceGetScatterInBonusGame)
@@ -1287,7 +1287,7 @@ public class CSlotMachineSimba : CSlotMachineBase
             List<CSymbolSimba> symbolsListNotIncludeWild = new List<CSymbolSimba>();
 
             Vector2[] lineCells = PayLinesConfig.GetLineCells(lineIndex);
-            int startIndex = CheckType == ECheckPayLinesType.CPLT_OnLeft ? 0 : lineCells.Length - 1;
+            int startIndex = CheckType == ECheckPayLinesType.CPLT_FromLeftToRight ? 0 : lineCells.Length - 1;
 
             bool checkForWild = false;
             CSymbolSimba firstReelSymbol = m_Symbols[(int)lineCells[startIndex].x, (int)lineCells[startIndex].y];
@@ -1306,7 +1306,7 @@ public class CSlotMachineSimba : CSlotMachineBase
 
             for (int i = 1; i < lineCells.Length; ++i)
             {
-                int reelIndex = CheckType == ECheckPayLinesType.CPLT_OnLeft ? i : (startIndex - i);
+                int reelIndex = CheckType == ECheckPayLinesType.CPLT_FromLeftToRight ? i : (startIndex - i);
                 CSymbolSimba reelSymbol = m_Symbols[(int)lineCells[reelIndex].x, (int)lineCells[reelIndex].y];
                 ESymbolTypeSimba reelSymbolType = reelSymbol.GetSymbolType();
 
@@ -1372,6 +1372,7 @@ public class CSlotMachineSimba : CSlotMachineBase
             // show "won" animation
             float showTime = WonEffectTime;
             EWonType wonType = EWonType.WT_BASE;
+            if (symbolType == ESymbolTypeSimba.ST_INVALID) symbolType = ESymbolTypeSimba.ST_WILD;
             AudioClip wonClip = IconsWonShort[(int)symbolType];
             if (sameSymbolsCount > ShortWonEffectIconCount && sameSymbolsCount < ExtraWonEffectIconCount)
             {

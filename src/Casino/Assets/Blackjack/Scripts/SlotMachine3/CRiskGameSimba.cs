@@ -1,0 +1,7 @@
+public class CRiskGameSimba : CRiskGame
+{
+	public void Init (CSlotMachineSimba _Slot)
+	{
+		Init (_Slot.OnRiskGameCardSelected, _Slot.OnRiskGameFinished, _Slot.OnRiskGameHided, _Slot.GetWinSum);
+	}
+}

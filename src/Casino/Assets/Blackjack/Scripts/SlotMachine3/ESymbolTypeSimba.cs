@@ -1,0 +1,17 @@
+public enum ESymbolTypeSimba
+{
+	ST_INVALID = -1,
+	ST_NINE = 0,
+	ST_TEN,
+	ST_JACK,
+	ST_QUEEN,
+	ST_KING,
+	ST_ACE,
+	ST_FLAMINGO,
+	ST_ZEBRA,
+	ST_GIRAFFE,
+	ST_ELEPHANT,
+	ST_LION,
+	ST_WILD = 11,
+	ST_SCATTER,
+}
