@@ -20,6 +20,7 @@ public class SlotTests : SlotPlay
 		{ "WildAfrica", "ST_KING", "ST_TEN|ST_JACK|ST_QUEEN|ST_KING|ST_ACE", "ST_SCATTER" },
 		{ "WildNightHunter", "ST_KING", "ST_TEN|ST_JACK|ST_QUEEN|ST_KING|ST_ACE", "ST_SCATTER" },
 		{ "Simba", "ST_KING,ST_TEN,ST_JACK", "ST_TEN|ST_JACK|ST_QUEEN|ST_KING|ST_ACE", "ST_SCATTER" },
+		{ "Slot13", "ST_KING", "ST_TEN|ST_JACK|ST_QUEEN|ST_KING|ST_ACE", "ST_SCATTER" },
 	};
 
 	/// <summary>What a spin takes from the credits: the bet text (bet × lines, or × the ways level's coefficient).</summary>

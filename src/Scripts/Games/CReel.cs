@@ -95,8 +95,7 @@ public class CReel<TSymbol, TType> : MonoBehaviour where TSymbol : CSymbol<TType
 	void ShowStrip (int _Position)
 	{
 		for (int Row = 0; Row < m_Symbols.Count; ++Row) {
-			TType Type = Strip [Wrap (_Position + Row)];
-			m_Symbols [Row].SetSymbol (Type, SymbolPays [Convert.ToInt32 (Type)]);
+			m_Symbols [Row].SetSymbol (Strip [Wrap (_Position + Row)], SymbolPays);
 		}
 	}
 

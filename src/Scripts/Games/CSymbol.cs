@@ -11,17 +11,24 @@ public class CSymbol<TType> : MonoBehaviour where TType : struct, System.Enum
 	public const string LookDark = "dark";
 
 	TType m_Type;
-	CSymbolPays m_Pays;
+	CSymbolPays[] m_Pays;
 	string m_Look = LookBase;
 	bool m_IsWonEffect;
 	EWonType m_WonType;
 	string m_ExpandedAs;
 
-	public void SetSymbol (TType _Type, CSymbolPays _Pays)
+	/// <summary>Shows this type; _Pays is every type's pays, by type.</summary>
+	public void SetSymbol (TType _Type, CSymbolPays[] _Pays)
 	{
 		m_Type = _Type;
 		m_Pays = _Pays;
 		m_ExpandedAs = null;
+	}
+
+	/// <summary>Takes another type's part (its pays too) without the reel moving.</summary>
+	protected void SetType (TType _Type)
+	{
+		m_Type = _Type;
 	}
 
 	public TType GetSymbolType ()
@@ -31,12 +38,12 @@ public class CSymbol<TType> : MonoBehaviour where TType : struct, System.Enum
 
 	public int GetMinSize ()
 	{
-		return m_Pays.MinSize;
+		return m_Pays [System.Convert.ToInt32 (m_Type)].MinSize;
 	}
 
 	public int GetCost (int _Count)
 	{
-		return m_Pays.GetCost (_Count);
+		return m_Pays [System.Convert.ToInt32 (m_Type)].GetCost (_Count);
 	}
 
 	public void ShowWonEffect (EWonType _Type)

@@ -355,7 +355,7 @@ public class CSlotMachineSlot13 : CSlotMachineBase
 
         for (var j = 0; j < reelCount; j++)
         {
-            int i = (CheckType == ECheckPayLinesType.ToRight) ? j : reelCount - 1 - j;    //call reels in revers order
+            int i = (CheckType == ECheckPayLinesType.CPLT_FromLeftToRight) ? j : reelCount - 1 - j;    //call reels in revers order
 
             int isOffset = UnityEngine.Random.Range(RandMin, RandMax);
 
@@ -1214,7 +1214,7 @@ public class CSlotMachineSlot13 : CSlotMachineBase
             List<CSymbolSlot13> WildSymbols = new List<CSymbolSlot13>();
 
             Vector2[] Cells = PayLinesConfig.GetLineCells(i);
-            int FirstIndex = (CheckType == ECheckPayLinesType.ToRight) ? 0 : Cells.Length - 1;
+            int FirstIndex = (CheckType == ECheckPayLinesType.CPLT_FromLeftToRight) ? 0 : Cells.Length - 1;
 
             bool isFirstWild = false;
 
@@ -1250,7 +1250,7 @@ public class CSlotMachineSlot13 : CSlotMachineBase
             ESymbolTypeSlot13 PreviorsType = ESymbolTypeSlot13.ST_WILD;
             for (int j = 1; j < Cells.Length; j++)
             {
-                int Index = (CheckType == ECheckPayLinesType.ToRight) ? j : FirstIndex - j;
+                int Index = (CheckType == ECheckPayLinesType.CPLT_FromLeftToRight) ? j : FirstIndex - j;
                 CSymbolSlot13 CurrentSymbol = m_Symbols[(int)Cells[Index].x, (int)Cells[Index].y];
                 ESymbolTypeSlot13 NextType = CurrentSymbol.GetSymbolType();
                 

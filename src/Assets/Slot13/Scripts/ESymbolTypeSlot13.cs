@@ -1,0 +1,17 @@
+public enum ESymbolTypeSlot13
+{
+	ST_INVALID = -1,
+	ST_NINE = 0,
+	ST_TEN,
+	ST_JACK,
+	ST_QUEEN,
+	ST_KING,
+	ST_ACE,
+	ST_CHERRY,
+	ST_LEMON,
+	ST_PLUM,
+	ST_BELL,
+	ST_SEVEN,
+	ST_WILD = 11,
+	ST_SCATTER,
+}
