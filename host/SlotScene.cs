@@ -56,13 +56,13 @@ public static class SlotScene
 			if (!IsSlot && Field.FieldType == typeof(GameObject))
 				Parent = (GameObject)Field.GetValue (_Owner);
 			if (Array.IndexOf (HiddenAtStart, Field.Name) >= 0 || s_Data ["HiddenAtStart"] != null && s_Data ["HiddenAtStart"].ToObject<List<string>> ().Contains (Field.Name))
-				Show (Field.GetValue (_Owner), false);
+				Hide (Field.GetValue (_Owner));
 		}
 	}
 
-	static void Show (object _Object, bool _IsActive)
+	static void Hide (object _Object)
 	{
-		(_Object is Component ? ((Component)_Object).gameObject : (GameObject)_Object).SetActive (_IsActive);
+		(_Object is Component ? ((Component)_Object).gameObject : (GameObject)_Object).SetActive (false);
 	}
 
 	static object Make (Type _Type, string _Name, GameObject _Parent)

@@ -202,7 +202,6 @@ namespace UnityEngine
 		Vector3 m_LocalPosition;
 
 		public Transform parent { get { return m_Parent; } }
-		public int childCount { get { return m_Children.Count; } }
 		public Vector3 localPosition { get { return m_LocalPosition; } set { m_LocalPosition = value; } }
 		public Vector3 localScale { get; set; }
 
@@ -210,11 +209,6 @@ namespace UnityEngine
 		{
 			get { return m_Parent == null ? m_LocalPosition : m_Parent.position + m_LocalPosition; }
 			set { m_LocalPosition = m_Parent == null ? value : value - m_Parent.position; }
-		}
-
-		public Transform GetChild (int _Index)
-		{
-			return m_Children [_Index];
 		}
 
 		public void SetParent (Transform _Parent)
@@ -313,6 +307,7 @@ namespace UnityEngine
 			SceneName = null;
 			QuitRequested = false;
 			Time.time = 0;
+			Application.targetFrameRate = 0;
 			CodeStage.AntiCheat.ObscuredTypes.ObscuredPrefs.Unload ();
 		}
 
@@ -649,13 +644,9 @@ namespace UnityEngine
 
 	public class Sprite : Object
 	{
-		public Texture2D texture { get; private set; }
-
 		public static Sprite Create (Texture2D _Texture, Rect _Rect, Vector2 _Pivot, float _PixelsPerUnit)
 		{
-			Sprite s = new Sprite ();
-			s.texture = _Texture;
-			return s;
+			return new Sprite ();
 		}
 	}
 
@@ -707,7 +698,6 @@ namespace UnityEngine
 
 	public class SpriteRenderer : Renderer
 	{
-		public Sprite sprite { get; set; }
 	}
 
 	public class Animator : Behaviour
