@@ -22,6 +22,8 @@ public static class SlotScene
 	const int RiskCardsCount = 4;
 
 	static JObject s_Data;
+	static List<string> s_Hidden;
+	static CSymbolPays[] s_SymbolPays;
 	static GameObject s_Prefabs;
 
 	public static void Build ()
@@ -30,6 +32,10 @@ public static class SlotScene
 			Scenes.Add<Camera> (Camera, null);
 		Scenes.AddUserManager ();
 		s_Data = JObject.Parse (File.ReadAllText (Path.Combine (AppContext.BaseDirectory, "slots", Scenes.SlotName + ".json")));
+		s_Hidden = new List<string> (HiddenAtStart);
+		if (s_Data ["HiddenAtStart"] != null)
+			s_Hidden.AddRange (s_Data ["HiddenAtStart"].ToObject<List<string>> ());
+		s_SymbolPays = SymbolPays ();
 		s_Prefabs = Scenes.Make ("Prefabs", null);
 		s_Prefabs.SetActive (false);
 		Type SlotType = typeof(CSlotMachineBase).Assembly.GetType ("CSlotMachine" + Scenes.SlotName, true);
@@ -55,7 +61,7 @@ public static class SlotScene
 				Field.SetValue (_Owner, Make (Field.FieldType, Name, IsSlot || Field.FieldType != typeof(GameObject) ? Parent : null));
 			if (!IsSlot && Field.FieldType == typeof(GameObject))
 				Parent = (GameObject)Field.GetValue (_Owner);
-			if (Array.IndexOf (HiddenAtStart, Field.Name) >= 0 || s_Data ["HiddenAtStart"] != null && s_Data ["HiddenAtStart"].ToObject<List<string>> ().Contains (Field.Name))
+			if (s_Hidden.Contains (Field.Name))
 				Hide (Field.GetValue (_Owner));
 		}
 	}
@@ -78,9 +84,9 @@ public static class SlotScene
 			return Clips;
 		}
 		if (_Type == typeof(CSymbolPays[]))
-			return SymbolPays ();
+			return s_SymbolPays;
 		if (_Type == typeof(TextMeshProUGUI[])) {
-			TextMeshProUGUI[] Texts = new TextMeshProUGUI[_Name.EndsWith ("PayTexts") ? SymbolPays ().Length : RiskCardsCount];
+			TextMeshProUGUI[] Texts = new TextMeshProUGUI[_Name.EndsWith ("PayTexts") ? s_SymbolPays.Length : RiskCardsCount];
 			for (int i = 0; i < Texts.Length; ++i)
 				Texts [i] = Scenes.Add<TextMeshProUGUI> (_Name + (i + 1), _Parent);
 			return Texts;
