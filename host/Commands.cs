@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Collections.Generic;
 using System.Globalization;
 using System.Reflection;
 using TMPro;
@@ -60,11 +61,30 @@ public static class Commands
 		throw new ArgumentException ("nothing in the scene has " + (_Type == null ? "" : _Type + ".") + _Member);
 	}
 
+	/// <summary>The scene button that calls each method: a player can press it only while it is active and interactable.</summary>
+	static readonly Dictionary<string, string> ButtonOf = new Dictionary<string, string> {
+		{ "StartSpin", "SpinButton" }, { "StopSpin", "StopSpinButton" },
+		{ "OnAutoButtonClick", "AutoButton" }, { "OnStopAutoButtonClick", "StopAutoButton" },
+		{ "OnTakeButtonClick", "TakeButton" }, { "OnRiskButtonClick", "RiskButton" },
+		{ "OnCloseRiskButtonClick", "CloseRiskButton" }, { "OnInfoButtonClick", "InfoButton" },
+		{ "IncBetLine", "IncBetLineButton" }, { "DecBetLine", "DecBetLineButton" },
+		{ "IncActivePayLines", "IncLinesButton" }, { "DecActivePayLines", "DecLinesButton" },
+		{ "IncActiveLinesLevel", "IncLinesLevelButton" }, { "DecActiveLinesLevel", "DecLinesLevelButton" },
+		{ "PlayAppButtonPressed", "PlayAppButton" }
+	};
+
 	static void Click (string _Target)
 	{
 		int dot = _Target.LastIndexOf ('.');
 		string method = _Target.Substring (dot + 1);
 		Component c = Find (dot < 0 ? null : _Target.Substring (0, dot), method);
+		string buttonName;
+		FieldInfo field = ButtonOf.TryGetValue (method, out buttonName) ? c.GetType ().GetField (buttonName) : null;
+		Button button = field == null ? null : field.GetValue (c) as Button;
+		if (button != null && !(button.gameObject.activeInHierarchy && button.interactable)) {
+			Engine.Print ("refused: " + buttonName + " can't be pressed now, " + method + " not called");
+			return;
+		}
 		try {
 			c.GetType ().GetMethod (method, Type.EmptyTypes).Invoke (c, null);
 		} catch (TargetInvocationException e) {

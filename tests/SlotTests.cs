@@ -35,7 +35,7 @@ public class SlotTests : SlotPlay
 	public void SpinTakesTheBetLandsTheReelsAndPresentsTheWonLines (string _Slot, string _Paying, string _Losing, string _Scatter)
 	{
 		OpenPaying (_Slot, _Paying);
-		Run ("click StartSpin", "wait 1");
+		Run ("click StartSpin", "wait 1", "click StartSpin");
 		Assert.Equal (1000 - Bet, Credits);
 		Assert.False (Interactable ("SpinButton"));
 		Run ("wait 1.5");
@@ -52,7 +52,7 @@ public class SlotTests : SlotPlay
 	public void StopSpinLandsTheReelsAtOnce (string _Slot, string _Paying, string _Losing, string _Scatter)
 	{
 		OpenPaying (_Slot, _Paying);
-		Run ("click StartSpin", "wait 0.2", "click StopSpin", "wait 0.5");
+		Run ("click StartSpin", "wait 1.7", "click StopSpin", "wait 0.5");
 		Assert.True (Win > 0);
 	}
 
@@ -109,7 +109,7 @@ public class SlotTests : SlotPlay
 		Assert.False (Interactable ("DecBetLineButton"));
 		Assert.False (Interactable (Ways ? "IncLinesLevelButton" : "IncLinesButton"));
 		Assert.True (Interactable ("IncBetLineButton"));
-		Run ("click IncBetLine", "wait 0.5");
+		Run ("click IncBetLine", "wait 0.5", "click IncBetLine", "wait 0.5");
 		Assert.Equal (Ways ? "50" : "20", Text ("BetText"));
 		Assert.True (Interactable ("DecBetLineButton"));
 		Assert.False (Interactable ("IncBetLineButton"));
