@@ -3,7 +3,7 @@ using Xunit;
 /// <summary>In the slots whose code says so, a free spin pays its lines three times over.</summary>
 public class FreeSpinTests : SlotPlay
 {
-	/// <summary>The slot, its five bonus reels (a wild-doubled line of kings from the slot's side), and the first free spin's win at bet 1 on ten lines.</summary>
+	/// <summary>The slot, its five bonus reels (a wild-doubled line of kings from the left), and the first free spin's win at bet 1 on ten lines.</summary>
 	public static readonly TheoryData<string, string, long> Spins = new TheoryData<string, string, long> {
 		{ "LuckyLadysCharm", "ST_KING|ST_WILD|ST_KING|ST_TEN|ST_TEN", 10 * 2 * 3 * 10 },
 		{ "PharaohsGold2", "ST_KING|ST_WILD|ST_KING|ST_TEN|ST_JACK", 10 * 2 * 3 * 10 },

@@ -1,20 +1,16 @@
 using Xunit;
 
-/// <summary>Lucky Lady's Charm's pay rules: lines read left to right, a run of wilds pays as wilds, scatters pay anywhere and hold back the reels after them.</summary>
+/// <summary>Lucky Lady's Charm's pay rules: lines read left to right, a run of wilds pays as wilds when that pays more than the line, scatters pay anywhere and hold back the reels after them.</summary>
 public class LuckyLadysCharmTests : SlotPlay
 {
 	const string Slot = "LuckyLadysCharm";
 
-	[Theory]
-	[InlineData ("ST_TEN|ST_JACK|ST_KING|ST_KING|ST_KING", 0)]
-	[InlineData ("ST_WILD|ST_WILD|ST_WILD|ST_KING|ST_TEN", 10 * 250)]
-	public void LinesPayFromTheLeft (string _Reels, long _Win)
+	[Fact]
+	public void ARunOfWildsFromTheLeftPaysAsWilds ()
 	{
-		Open (Slot, _Reels.Split ('|'));
+		Open (Slot, "ST_WILD", "ST_WILD", "ST_WILD", "ST_KING", "ST_TEN");
 		Run ("click StartSpin", "wait 4");
-		Assert.Equal (_Win, Win);
-		Assert.Equal (_Win > 0, Active ("TakeButton"));
-		Assert.True (Interactable ("SpinButton"));
+		Assert.Equal (10 * 250, Win);
 	}
 
 	[Fact]

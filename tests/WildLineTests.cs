@@ -6,7 +6,7 @@ using Xunit;
 /// </summary>
 public class WildLineTests : SlotPlay
 {
-	/// <summary>The slot, its five reels (a line reads from the left, or from the right in Lucky Lady's Charm), and the win on ten lines at bet 1.</summary>
+	/// <summary>The slot, its five reels (a line reads from the left), and the win on ten lines at bet 1.</summary>
 	public static readonly TheoryData<string, string, long> Lines = new TheoryData<string, string, long> {
 		{ "LuckyLadysCharm", "ST_KING|ST_WILD|ST_KING|ST_TEN|ST_TEN", 10 * 2 * 10 },
 		{ "DolphinAndPearls", "ST_KING|ST_WILD|ST_KING|ST_TEN|ST_JACK", 10 * 2 * 10 },
