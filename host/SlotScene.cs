@@ -140,22 +140,27 @@ public static class SlotScene
 	static Array Reels (Type _ReelType, string _Name, GameObject _Parent)
 	{
 		Array Reels = Array.CreateInstance (_ReelType, CSlotMachineBase.ReelsCount);
-		FieldInfo Strip = _ReelType.GetField ("Strip");
 		Type SymbolType = _ReelType.GetField ("m_Symbols").FieldType.GetGenericArguments () [0];
 		for (int i = 0; i < Reels.Length; ++i) {
 			Component Reel = Scenes.Make (_Name + i, _Parent).AddComponent (_ReelType);
 			Fill (Reel);
-			JArray Names = (JArray)s_Data [_Name] [i];
-			Array Types = Array.CreateInstance (Strip.FieldType.GetElementType (), Names.Count);
-			for (int k = 0; k < Names.Count; ++k)
-				Types.SetValue (Enum.Parse (Strip.FieldType.GetElementType (), (string)Names [k]), k);
-			Strip.SetValue (Reel, Types);
+			SetStrip (Reel, s_Data [_Name] [i].ToObject<string[]> ());
 			IList Symbols = (IList)_ReelType.GetField ("m_Symbols").GetValue (Reel);
 			for (int Row = 0; Row < CSlotMachineBase.SymbolsCount; ++Row)
 				Symbols.Add (Scenes.Make (Reel.name + ".Symbol" + Row, Reel.gameObject).AddComponent (SymbolType));
 			Reels.SetValue (Reel, i);
 		}
 		return Reels;
+	}
+
+	/// <summary>Sets a reel's strip from its symbol types' names.</summary>
+	public static void SetStrip (Component _Reel, string[] _Names)
+	{
+		FieldInfo Strip = _Reel.GetType ().GetField ("Strip");
+		Array Types = Array.CreateInstance (Strip.FieldType.GetElementType (), _Names.Length);
+		for (int k = 0; k < _Names.Length; ++k)
+			Types.SetValue (Enum.Parse (Strip.FieldType.GetElementType (), _Names [k]), k);
+		Strip.SetValue (_Reel, Types);
 	}
 
 	/// <summary>The pay lines of the data file; none where the slot builds its own.</summary>

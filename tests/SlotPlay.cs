@@ -25,13 +25,7 @@ public abstract class SlotPlay : Play
 	{
 		if (_Types == null)
 			return;
-		Component Reel = Obj (_Reel).GetComponents<MonoBehaviour> () [0];
-		FieldInfo Strip = Reel.GetType ().GetField ("Strip");
-		string[] Names = _Types.Split (',');
-		Array Types = Array.CreateInstance (Strip.FieldType.GetElementType (), Names.Length);
-		for (int i = 0; i < Names.Length; ++i)
-			Types.SetValue (Enum.Parse (Strip.FieldType.GetElementType (), Names [i]), i);
-		Strip.SetValue (Reel, Types);
+		SlotScene.SetStrip (Obj (_Reel).GetComponents<MonoBehaviour> () [0], _Types.Split (','));
 	}
 
 	protected T Get<T> (string _Field)
