@@ -19,7 +19,6 @@ public static class SlotScene
 	/// <summary>What the scene has hidden until the slot shows it (a data file's HiddenAtStart names more).</summary>
 	static readonly string[] HiddenAtStart = { "StopSpinButton", "AutoButton", "StopAutoButton", "TakeButton", "RiskButton", "CloseRiskButton", "DebugPanel", "m_MenuInfo", "GameOverMenu", "TournamentOverMenu" };
 	const int PlaceholderClipsCount = 15;
-	const int RiskCardsCount = 4;
 
 	static JObject s_Data;
 	static List<string> s_Hidden;
@@ -86,7 +85,7 @@ public static class SlotScene
 		if (_Type == typeof(CSymbolPays[]))
 			return s_SymbolPays;
 		if (_Type == typeof(TextMeshProUGUI[])) {
-			TextMeshProUGUI[] Texts = new TextMeshProUGUI[_Name.EndsWith ("PayTexts") ? s_SymbolPays.Length : RiskCardsCount];
+			TextMeshProUGUI[] Texts = new TextMeshProUGUI[_Name.EndsWith ("PayTexts") ? s_SymbolPays.Length : CRiskGame.PlayerCardsCount];
 			for (int i = 0; i < Texts.Length; ++i)
 				Texts [i] = Scenes.Add<TextMeshProUGUI> (_Name + (i + 1), _Parent);
 			return Texts;

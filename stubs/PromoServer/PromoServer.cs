@@ -87,13 +87,11 @@ public class PromoServer
 				answer = CheckBlock (Field (form, "bundle_id"));
 				break;
 			case "movetraffic_store.php":
-				m_Credits [Field (form, "device_id")] = long.Parse (Field (form, "credits"));
+				SetCredits (Field (form, "device_id"), long.Parse (Field (form, "credits")));
 				answer = new { result = 1 };
 				break;
 			case "movetraffic_restore_in_new.php":
-				long credits;
-				m_Credits.TryGetValue (Field (form, "device_id"), out credits);
-				answer = new { credits = credits };
+				answer = new { credits = GetCredits (Field (form, "device_id")) };
 				break;
 			case "crosspromo_get.php":
 				answer = CrossPromo (Field (form, "connect_id"));

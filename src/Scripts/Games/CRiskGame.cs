@@ -12,7 +12,7 @@ public class CRiskGame : MonoBehaviour
 {
 	static readonly string[] Ranks = { "2", "3", "4", "5", "6", "7", "8", "9", "10", "J", "Q", "K", "A" };
 	static readonly string[] Suits = { "S", "H", "D", "C" };
-	const int PlayerCardsCount = 4;
+	public const int PlayerCardsCount = 4;
 
 	public GameObject Panel = null;
 	public TextMeshProUGUI DealerCardText = null;
