@@ -241,6 +241,11 @@ namespace UnityEngine
 		{
 			return Engine.StartCoroutine (this, _Routine);
 		}
+
+		public void StopCoroutine (Coroutine _Routine)
+		{
+			_Routine.m_Done = true;
+		}
 	}
 
 	public sealed class Coroutine
@@ -347,7 +352,7 @@ namespace UnityEngine
 			foreach (Coroutine c in s_Coroutines.ToArray ()) {
 				if (c.m_Owner.m_Destroyed || !c.m_Owner.gameObject.activeInHierarchy)
 					c.m_Done = true;
-				else if (c.m_Frame == s_Frame || c.m_WaitCoroutine != null && !c.m_WaitCoroutine.m_Done || Time.time < c.m_ResumeAt)
+				else if (c.m_Done || c.m_Frame == s_Frame || c.m_WaitCoroutine != null && !c.m_WaitCoroutine.m_Done || Time.time < c.m_ResumeAt)
 					continue;
 				else
 					Step (c);

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
-/// <summary>The book slots' own: in free spins the expanding symbol covers the reels that hold it and pays on every line.</summary>
+/// <summary>The book slots' own: in free spins the expanding symbol covers the reels that hold it and pays on every line by the number of those reels.</summary>
 public class ExpandingSymbolTests : SlotPlay
 {
 	public static readonly TheoryData<string> Slots = new TheoryData<string> { "BookOfRa", "BookOfRaDeluxe", "PoseidonsTreasures" };
@@ -20,7 +20,7 @@ public class ExpandingSymbolTests : SlotPlay
 		List<string> Others = new List<string> { "ST_TEN", "ST_JACK", "ST_QUEEN", "ST_KING", "ST_ACE" };
 		Others.Remove (Expanding);
 		string Reel = Expanding + "," + Others [0] + "," + Others [1];
-		string[] Strips = { Reel, Others [2], Reel, Others [3], Reel };
+		string[] Strips = { Expanding + "," + Expanding + "," + Others [0], Others [2], Reel, Others [3], Reel };
 		for (int i = 0; i < Strips.Length; ++i)
 			SetStrip ("BonusReel" + i, Strips [i]);
 		CSymbolPays Pays = ((CSymbolPays[])Reel0.GetType ().GetField ("SymbolPays").GetValue (Reel0)) [(int)Enum.Parse (SymbolType, Expanding)];
@@ -28,6 +28,7 @@ public class ExpandingSymbolTests : SlotPlay
 		Assert.Contains ("=" + Expanding, ReelText (Reel0));
 		for (int i = 0; i < 50 && Win < Pays.GetCost (3) * 10; ++i)
 			Run ("wait 0.1");
+		Run ("wait 1");
 		Assert.Equal (Pays.GetCost (3) * 1 * 10, Win);
 		for (int i = 0; i < 40 && ReelText (Reel0).Contains ("="); ++i)
 			Run ("wait 0.1");

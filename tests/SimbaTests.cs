@@ -1,3 +1,4 @@
+using CodeStage.AntiCheat.ObscuredTypes;
 using Xunit;
 
 /// <summary>Simba's own: 243 ways in five levels; the level's coefficient multiplies the bet, and only its ways pay; wilds alone pay too.</summary>
@@ -16,6 +17,20 @@ public class SimbaTests : SlotPlay
 		Run ("click StartSpin", "wait 5");
 		Assert.Equal (1000 - long.Parse (_Bet), Credits);
 		Assert.Equal (_Win, Win);
+	}
+
+	[Fact]
+	public void TheCreditCheckLowersTheLevelAndItsWays ()
+	{
+		ObscuredPrefs.SetLong ("Credits", 30);
+		Open ("Simba", "ST_TEN", "ST_JACK", "ST_QUEEN", "ST_KING", "ST_ACE");
+		Run ("click StartSpin", "wait 5");
+		Assert.Equal ("9", Text ("LinesText"));
+		Assert.Equal ("3", Text ("BetText"));
+		for (int i = 0; i < 5; ++i)
+			SetStrip ("BaseReel" + i, "ST_KING");
+		Run ("click StartSpin", "wait 5");
+		Assert.Equal (9 * 125, Win);
 	}
 
 	[Fact]

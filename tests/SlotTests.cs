@@ -92,6 +92,7 @@ public class SlotTests : SlotPlay
 			Run ("wait 1.5");
 			int Player = Rank (Text ("RiskGame.PlayerCardTexts2"));
 			Assert.Equal (Player > Dealer ? Stake * 2 : Player < Dealer ? 0 : Stake, Win);
+			Assert.Equal (Win, ObscuredPrefs.GetLong ("WinSum"));
 			Assert.Equal (Player < Dealer, Active ("CloseRiskButton"));
 		}
 		Run ("wait 0.5", Win > 0 ? "click OnTakeButtonClick" : "click OnCloseRiskButtonClick", "wait 0.5");
@@ -141,6 +142,7 @@ public class SlotTests : SlotPlay
 		Open (_Slot, _Losing.Split ('|'));
 		Run ("click StartSpin", "wait 5");
 		Assert.Equal (1000, Credits);
+		Assert.True (Interactable ("IncBetLineButton"));
 		Assert.Equal (_Slot != "FlamingFruit", Engine.Log.Contains ("Ads.Video.Show"));
 	}
 
@@ -244,6 +246,11 @@ public class SlotTests : SlotPlay
 		Assert.True (Obj ("BonusReel0") == null || Active ("BonusReel0.Symbol0"));
 		Assert.Equal (Left - 1, Get<int> ("m_BonusSpinCount"));
 		Assert.True (Active ("BonusBackgroundGroup"));
+		Engine.Reset ();
+		ObscuredPrefs.SetInt ("BonusSpinCount", 0);
+		Open (_Slot);
+		Assert.False (IsBonusGame);
+		Assert.True (Active ("BaseReel0.Symbol0"));
 	}
 
 	[Theory, MemberData (nameof (Slots))]

@@ -66,6 +66,7 @@ public class CSlotMachinePoseidonsTreasures : CSlotMachineBase
     private Boolean m_CanContinueSpin = false;
 
     private Boolean m_IsWaitingEnabled = false;
+    private Coroutine m_WaitingCoroutine;
 
     static public Vector2 CellSize = new Vector2(1.42f, 1.28f);
     static public Int32 LabelOnSymbol = 5;
@@ -251,6 +252,7 @@ public class CSlotMachinePoseidonsTreasures : CSlotMachineBase
             else
             {
                 m_IsBonusGameActive = false;
+                SetCurrentReel(false);
             }
         }
 
@@ -693,6 +695,7 @@ public class CSlotMachinePoseidonsTreasures : CSlotMachineBase
             m_WinSum = 0;
             WinText.text = UserManager.Instance.FormatCredits(m_WinSum);
             SetTournamentsWin(m_WinSum);
+            SavePlayerStates();
 
             m_Audio.PlayOneShot(RiskLost);
         }
@@ -708,6 +711,7 @@ public class CSlotMachinePoseidonsTreasures : CSlotMachineBase
             m_WinSum *= 2;
             WinText.text = UserManager.Instance.FormatCredits(m_WinSum);
             SetTournamentsWin(m_WinSum);
+            SavePlayerStates();
 
             m_Audio.PlayOneShot(RiskWon);
         }
@@ -974,7 +978,7 @@ public class CSlotMachinePoseidonsTreasures : CSlotMachineBase
                 m_AdsSystem.ShowVideo();
             }
 
-            return true;
+            return CheckCredits();
         }
 
         return true;
@@ -1154,6 +1158,9 @@ public class CSlotMachinePoseidonsTreasures : CSlotMachineBase
         m_WonLinesIndex = 0;
         m_IsWonEffectEnabled = false;
 
+        foreach (var WonLine in m_WonLines)
+            if (System.Array.IndexOf(m_PayLines, WonLine.m_PayLine) < 0)
+                Destroy(WonLine.m_PayLine.gameObject);
         m_WonLines.Clear();
 
         for (Int32 i = 0; i < m_ActivePayLinesCount; i++) // проходимся по всем активным линиям
@@ -1230,7 +1237,7 @@ public class CSlotMachinePoseidonsTreasures : CSlotMachineBase
             Int64 ScatterSum = 0;
 
             if(NecessarySymbolsCount != 0)
-                ScatterSum = ((Int64)ScatterSymbols[0].GetCost(NecessarySymbolsCount) * GetBet() * m_ActivePayLinesCount); // т.к. линий может быть несколько, всю хуйню нужно умножить на количество активных линий
+                ScatterSum = ((Int64)ScatterSymbols[0].GetCost(NecessarySymbolsCount) * GetBet());
 
             if (WinSum > ScatterSum)
             {
@@ -1492,7 +1499,7 @@ public class CSlotMachinePoseidonsTreasures : CSlotMachineBase
         {
             TakeWin();
 
-            if (CheckTournamentsGame())
+            if (m_IsAutoSpin)
             {
                 StartCoroutine(DelayAction(AutoSpinTimeout, () =>
                 {
@@ -1558,6 +1565,7 @@ public class CSlotMachinePoseidonsTreasures : CSlotMachineBase
 
                 Symbols.Add(Symbol);
                 Indices.Add(i);
+                break;
             }
         }
 
@@ -1720,6 +1728,7 @@ public class CSlotMachinePoseidonsTreasures : CSlotMachineBase
         RiskButton.interactable = true;
 
         m_IsWaitingEnabled = true;
+        if (m_WaitingCoroutine != null) StopCoroutine(m_WaitingCoroutine);
         PlayWaitingEffect();
     }
 
@@ -1745,7 +1754,7 @@ public class CSlotMachinePoseidonsTreasures : CSlotMachineBase
 
         m_Audio.PlayOneShot(WaitingTakeWon);
 
-        StartCoroutine(DelayAction(PlayWaitingEffectTime, () =>
+        m_WaitingCoroutine = StartCoroutine(DelayAction(PlayWaitingEffectTime, () =>
         {
             PlayWaitingEffect();
         }));

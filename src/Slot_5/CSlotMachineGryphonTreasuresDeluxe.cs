@@ -131,6 +131,7 @@ public class CSlotMachineGryphonTreasuresDeluxe : CSlotMachineBase
 	private int m_ScatterCount = 0;
 	private bool m_CanContinueSpin = false;
 	private bool m_IsWaitingEnabled = false;
+	private Coroutine m_WaitingCoroutine;
 	private float PlayWaitingEffectTime = 2.0f;
 	private AudioSource m_Audio;
 	private AudioSource m_BonusBackAudio;
@@ -186,6 +187,7 @@ public class CSlotMachineGryphonTreasuresDeluxe : CSlotMachineBase
 				StartSpin ();
 			} else {
 				m_IsBonusGameActive = false;
+				SetCurrentReel (false);
 			}
 		}
 		if (m_IsTournamentActive)
@@ -527,6 +529,7 @@ public class CSlotMachineGryphonTreasuresDeluxe : CSlotMachineBase
 			m_WinSum = 0;
 			WinText.text = UserManager.Instance.FormatCredits (m_WinSum);
 			SetTournamentsWin(m_WinSum);
+			SavePlayerStates();
 			m_Audio.PlayOneShot (RiskLost);
 		} else {
 			TakeButton.interactable = true;
@@ -536,6 +539,7 @@ public class CSlotMachineGryphonTreasuresDeluxe : CSlotMachineBase
 			m_WinSum *= 2;
 			WinText.text = UserManager.Instance.FormatCredits (m_WinSum);
             SetTournamentsWin(m_WinSum);
+            SavePlayerStates();
             m_Audio.PlayOneShot (RiskWon);
 		}
 	}
@@ -745,7 +749,7 @@ public class CSlotMachineGryphonTreasuresDeluxe : CSlotMachineBase
             if (m_AdsSystem != null)
                 m_AdsSystem.ShowVideo();
 
-            return true;
+            return CheckCredits ();
 		}
 		return true;
 	}
@@ -894,6 +898,9 @@ public class CSlotMachineGryphonTreasuresDeluxe : CSlotMachineBase
 
 		m_WonLinesIndex = 0;
 		m_IsWonEffectEnabled = false;
+		foreach (var WonLine in m_WonLines)
+			if (System.Array.IndexOf (m_PayLines, WonLine.m_PayLine) < 0)
+				Destroy (WonLine.m_PayLine.gameObject);
 		m_WonLines.Clear ();
 		for (int i = 0; i < m_ActivePayLinesCount; i++) {
             List<int> indices = new List<int> ();
@@ -955,7 +962,7 @@ public class CSlotMachineGryphonTreasuresDeluxe : CSlotMachineBase
 
             for (int j = 0; j < wildIndices.Count; j++)
             {
-                if (wildIndices [j] != j)
+                if (wildIndices [j] != (CheckType == ECheckPayLinesType.CPLT_FromLeftToRight ? j : trueIndex - j))
                 {
                     wildIndices.Clear ();
 					wildSymbols.Clear ();
@@ -1202,7 +1209,7 @@ public class CSlotMachineGryphonTreasuresDeluxe : CSlotMachineBase
 			}));
 		} else if (m_IsAutoSpin) {
 			TakeWin ();
-			if (!CheckTournamentsGame())
+			if (!m_IsAutoSpin)
 				return;
 			StartCoroutine(DelayAction(AutoSpinTimeout, () => { 
 				StartSpin();
@@ -1262,6 +1269,7 @@ public class CSlotMachineGryphonTreasuresDeluxe : CSlotMachineBase
 		TakeButton.interactable = true;
 		RiskButton.interactable = true;
 		m_IsWaitingEnabled = true;
+		if (m_WaitingCoroutine != null) StopCoroutine (m_WaitingCoroutine);
 		PlayWaitingEffect ();
 	}
 
@@ -1278,7 +1286,7 @@ public class CSlotMachineGryphonTreasuresDeluxe : CSlotMachineBase
 			}));
 		}
 		m_Audio.PlayOneShot (WaitingTakeWon);
-		StartCoroutine(DelayAction (PlayWaitingEffectTime, () => { 
+		m_WaitingCoroutine = StartCoroutine(DelayAction (PlayWaitingEffectTime, () => { 
 			PlayWaitingEffect ();
 		}));
 	}

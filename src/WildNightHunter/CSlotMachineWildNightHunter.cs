@@ -254,6 +254,7 @@ public class CSlotMachineWildNightHunter : CSlotMachineBase
     //Длительность мигания кнопок Take и Risk
     private float PlayWaitingEffectTime = 2f;
     private bool m_IsWaitingEnabled = false;
+    private Coroutine m_WaitingCoroutine;
 
     //Аудио-файл для кнопок
     [HideInInspector]
@@ -323,6 +324,7 @@ public class CSlotMachineWildNightHunter : CSlotMachineBase
             else
             {
                 m_IsBonusGameActive = false;
+                SetCurrentReel(false);
             }
         }
 
@@ -772,6 +774,7 @@ public class CSlotMachineWildNightHunter : CSlotMachineBase
             m_WinSum = 0;
             WinText.text = UserManager.Instance.FormatCredits(m_WinSum);
             SetTournamentsWin(m_WinSum);
+            SavePlayerStates();
             m_Audio.PlayOneShot(RiskLost);
         }
         else
@@ -787,6 +790,7 @@ public class CSlotMachineWildNightHunter : CSlotMachineBase
             m_WinSum *= 2;
             WinText.text = UserManager.Instance.FormatCredits(m_WinSum);
             SetTournamentsWin(m_WinSum);
+            SavePlayerStates();
             m_Audio.PlayOneShot(RiskWon);
         }
     }
@@ -1044,7 +1048,7 @@ public class CSlotMachineWildNightHunter : CSlotMachineBase
 
             if (m_AdsSystem != null) m_AdsSystem.ShowVideo();
 
-            return true;
+            return CheckCredits();
         }
         return true;
     }
@@ -1246,6 +1250,9 @@ public class CSlotMachineWildNightHunter : CSlotMachineBase
         long multiplier = IsBonusGameActive() ? 3L : 1L;
         m_WonLinesIndex = 0;
         m_IsWonEffectEnabled = false;
+        foreach (var WonLine in m_WonLines)
+            if (System.Array.IndexOf(m_PayLines, WonLine.m_PayLine) < 0)
+                Destroy(WonLine.m_PayLine.gameObject);
         m_WonLines.Clear();
 
         //Линии выигрышей
@@ -1333,7 +1340,7 @@ public class CSlotMachineWildNightHunter : CSlotMachineBase
             //Компенсация вайлдов:
             for (int jj = 0; jj < onLineWildIndexes.Count; jj++)
             {
-                if (onLineWildIndexes[jj] != jj)
+                if (onLineWildIndexes[jj] != ((CheckType == ECheckPayLinesType.CPLT_FromLeftToRight) ? jj : neededPrevSymbolType - jj))
                 {
                     onLineWildIndexes.Clear();
                     onLineWilds.Clear();
@@ -1678,7 +1685,7 @@ public class CSlotMachineWildNightHunter : CSlotMachineBase
         else if (m_IsAutoSpin)
         {
             TakeWin();
-            if (!this.CheckTournamentsGame()) return;
+            if (!m_IsAutoSpin) return;
             StartCoroutine(DelayAction(AutoSpinTimeout, delegate {
                 StartSpin();
             }));
@@ -1753,6 +1760,7 @@ public class CSlotMachineWildNightHunter : CSlotMachineBase
         RiskButton.interactable = true;
 
         m_IsWaitingEnabled = true;
+        if (m_WaitingCoroutine != null) StopCoroutine(m_WaitingCoroutine);
         this.PlayWaitingEffect();
     }
 
@@ -1778,7 +1786,7 @@ public class CSlotMachineWildNightHunter : CSlotMachineBase
         
         m_Audio.PlayOneShot(WaitingTakeWon);
 
-        StartCoroutine(DelayAction(PlayWaitingEffectTime, delegate {
+        m_WaitingCoroutine = StartCoroutine(DelayAction(PlayWaitingEffectTime, delegate {
             PlayWaitingEffect();
         }));
     }

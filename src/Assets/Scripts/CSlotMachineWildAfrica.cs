@@ -133,6 +133,7 @@ public class CSlotMachineWildAfrica : CSlotMachineBase
     int m_ScatterCount;
     bool m_CanContinueSpin;
     bool m_IsWaitingEnabled;
+    Coroutine m_WaitingCoroutine;
     float PlayWaitingEffectTime = 2f;
     AudioSource m_Audio;
     AudioSource m_BonusBackAudio;
@@ -195,6 +196,7 @@ private void Init()
             else
             {
                 m_IsBonusGameActive = false;
+                SetCurrentReel(false);
             }
         }
 
@@ -600,6 +602,7 @@ public void OnRiskGameCardSelected()
             m_WinSum = 0;
             WinText.text = UserManager.Instance.FormatCredits(m_WinSum);
             SetTournamentsWin(m_WinSum);
+            SavePlayerStates();
             m_Audio.PlayOneShot(RiskLost);
         }
         else
@@ -615,6 +618,7 @@ public void OnRiskGameCardSelected()
             m_WinSum *= 2;
             WinText.text = UserManager.Instance.FormatCredits(m_WinSum);
             SetTournamentsWin(m_WinSum);
+            SavePlayerStates();
 
             m_Audio.PlayOneShot(RiskWon);
         }
@@ -877,7 +881,7 @@ private bool CheckCredits()
                 m_AdsSystem.ShowVideo();
             }
 
-            return true;
+            return CheckCredits();
         }
         return true;
     }
@@ -1057,6 +1061,9 @@ private void CheckPayLines()
         long BonusGameMulti = IsBonusGameActive() ? 3 : 1;
         m_WonLinesIndex = 0;
         m_IsWonEffectEnabled = false;
+        foreach (var WonLine in m_WonLines)
+            if (System.Array.IndexOf(m_PayLines, WonLine.m_PayLine) < 0)
+                Destroy(WonLine.m_PayLine.gameObject);
         m_WonLines.Clear();
 
         for (int PlineIndex = 0; PlineIndex < m_ActivePayLinesCount; PlineIndex++)
@@ -1138,7 +1145,7 @@ private void CheckPayLines()
 
             for (int i = 0; i < IconsLeftWildsIndex.Count; i++)
             {
-                if (IconsLeftWildsIndex[i] != i)
+                if (IconsLeftWildsIndex[i] != ((int)CheckType == 0 ? i : (Start - i)))
                 {
                     IconsLeftWildsIndex.Clear();
                     IconsLeftWilds.Clear();
@@ -1523,7 +1530,7 @@ private void HideWonEffect()
             {
                 TakeWin();
 
-                if (!CheckTournamentsGame())
+                if (!m_IsAutoSpin)
                 {
                     return;
                 }
@@ -1611,6 +1618,7 @@ private IEnumerator DelayAction(float _DeltaTime, System.Action _Callback)
         TakeButton.interactable = true;
         RiskButton.interactable = true;
         m_IsWaitingEnabled = true;
+        if (m_WaitingCoroutine != null) StopCoroutine(m_WaitingCoroutine);
         PlayWaitingEffect();
     }
 
@@ -1635,7 +1643,7 @@ private IEnumerator DelayAction(float _DeltaTime, System.Action _Callback)
         }
 
         m_Audio.PlayOneShot(WaitingTakeWon);
-        StartCoroutine(DelayAction(PlayWaitingEffectTime, 
+        m_WaitingCoroutine = StartCoroutine(DelayAction(PlayWaitingEffectTime, 
             () => {
             PlayWaitingEffect();
             }

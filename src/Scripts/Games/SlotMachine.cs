@@ -146,6 +146,7 @@ public class CSlotMachineLuckyLadysCharm : CSlotMachineBase
 	bool m_CanContinueSpin = true;					
 	
 	bool m_IsWaitingEnabled = false;						
+	Coroutine m_WaitingCoroutine;
 	
 	[HideInInspector]
 	public AudioSource m_ButtonsAudio = null;
@@ -211,6 +212,7 @@ public class CSlotMachineLuckyLadysCharm : CSlotMachineBase
 			else
 			{
 				m_IsBonusGameActive = false;
+				SetCurrentReel(false);
 			}
 		}
 
@@ -621,6 +623,7 @@ public class CSlotMachineLuckyLadysCharm : CSlotMachineBase
 			m_WinSum = 0;
 			WinText.text = UserManager.Instance.FormatCredits(m_WinSum);
 			SetTournamentsWin(m_WinSum);
+			SavePlayerStates();
 			m_Audio.PlayOneShot(RiskLost);
 			
 			return;
@@ -639,6 +642,7 @@ public class CSlotMachineLuckyLadysCharm : CSlotMachineBase
 		m_WinSum *= 2;
 		WinText.text = UserManager.Instance.FormatCredits (m_WinSum);
 		SetTournamentsWin(m_WinSum);
+		SavePlayerStates();
 		m_Audio.PlayOneShot(RiskWon);
 	}
 	
@@ -905,7 +909,7 @@ public class CSlotMachineLuckyLadysCharm : CSlotMachineBase
 				m_AdsSystem.ShowVideo();
 			}
 			
-			return true;
+			return CheckCredits();
 		}
 		
 		return true;
@@ -1091,6 +1095,9 @@ public class CSlotMachineLuckyLadysCharm : CSlotMachineBase
 		
 		m_WonLinesIndex = 0;
 		m_IsWonEffectEnabled = false;
+		foreach (var WonLine in m_WonLines)
+			if (System.Array.IndexOf(m_PayLines, WonLine.m_PayLine) < 0)
+				Destroy(WonLine.m_PayLine.gameObject);
 		m_WonLines.Clear();
 		
 		for(int PayLineIndex = 0; PayLineIndex < m_ActivePayLinesCount; ++PayLineIndex)
@@ -1170,7 +1177,7 @@ public class CSlotMachineLuckyLadysCharm : CSlotMachineBase
 
 			for(int WildReelIndex = 0; WildReelIndex < WonWildIndexesList.Count; ++WildReelIndex)
 			{
-				if(WonWildIndexesList[WildReelIndex] == WildReelIndex)
+				if(WonWildIndexesList[WildReelIndex] == (CheckType == ECheckPayLinesType.CPLT_FromLeftToRight? WildReelIndex: BaseReelIndex - WildReelIndex))
 				{
 					continue;
 				}
@@ -1519,7 +1526,7 @@ public class CSlotMachineLuckyLadysCharm : CSlotMachineBase
 		else if(m_IsAutoSpin == true)
 		{
 			TakeWin();
-			if(CheckTournamentsGame() == false)
+			if(m_IsAutoSpin == false)
 			{
 				return;
 			}
@@ -1594,6 +1601,7 @@ public class CSlotMachineLuckyLadysCharm : CSlotMachineBase
 		TakeButton.interactable = true;
 		RiskButton.interactable = true;
 		m_IsWaitingEnabled = true;
+		if (m_WaitingCoroutine != null) StopCoroutine(m_WaitingCoroutine);
 		PlayWaitingEffect();
 	}
 	
@@ -1615,7 +1623,7 @@ public class CSlotMachineLuckyLadysCharm : CSlotMachineBase
 		}
 		
 		m_Audio.PlayOneShot(WaitingTakeWon);
-		StartCoroutine(DelayAction(PlayWaitingEffectTime, () => 
+		m_WaitingCoroutine = StartCoroutine(DelayAction(PlayWaitingEffectTime, () => 
 			{ PlayWaitingEffect(); })
 		);
 	}

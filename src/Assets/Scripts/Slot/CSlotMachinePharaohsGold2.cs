@@ -126,6 +126,7 @@ public class CSlotMachinePharaohsGold2 : CSlotMachineBase
     private int m_ScatterCount; // Колличество Scatter выйгрышей
     private bool m_CanContinueSpin; // Можно ли продолжить вращение барабанов
     private bool m_IsWaitingEnabled; // Включен эффект ожидания о нажатии кнопки Take Win (true) или выключен (false)
+    private Coroutine m_WaitingCoroutine;
 
     // Кеширование
     private AudioSource m_Audio; // Компонент отвечающий за звуки игрового слота
@@ -202,6 +203,7 @@ public class CSlotMachinePharaohsGold2 : CSlotMachineBase
             {
                 // Если колличество спинов бонусной игры 0 или меньше - деактивируем бонусную игру
                 m_IsBonusGameActive = false; 
+                SetCurrentReel(false);
             }
         }
 
@@ -707,6 +709,7 @@ public class CSlotMachinePharaohsGold2 : CSlotMachineBase
             m_WinSum = 0;
             WinText.text = UserManager.Instance.FormatCredits(m_WinSum);
             SetTournamentsWin(m_WinSum);
+            SavePlayerStates();
             m_Audio.PlayOneShot(RiskLost);
         }
         else
@@ -722,6 +725,7 @@ public class CSlotMachinePharaohsGold2 : CSlotMachineBase
             m_WinSum *= 2;
             WinText.text = UserManager.Instance.FormatCredits(m_WinSum);
             SetTournamentsWin(m_WinSum);
+            SavePlayerStates();
             m_Audio.PlayOneShot(RiskWon);
         }
     }
@@ -1022,7 +1026,7 @@ public class CSlotMachinePharaohsGold2 : CSlotMachineBase
                 // Проигрываем рекламу только если реклама доступна
                 m_AdsSystem.ShowVideo();
             }
-            return true;
+            return CheckCredits();
         }
 
         return true;
@@ -1235,6 +1239,9 @@ public class CSlotMachinePharaohsGold2 : CSlotMachineBase
         long win = IsBonusGameActive() ? 3 : 1;
         m_WonLinesIndex = 0;
         m_IsWonEffectEnabled = false;
+        foreach (var WonLine in m_WonLines)
+            if (System.Array.IndexOf(m_PayLines, WonLine.m_PayLine) < 0)
+                Destroy(WonLine.m_PayLine.gameObject);
         m_WonLines.Clear();
 
         // Пробегает по всем активированным линиям
@@ -1317,7 +1324,7 @@ public class CSlotMachinePharaohsGold2 : CSlotMachineBase
             // Очищает WildSymbols если они не идут подряд от начала к концу (для хоть какого то очка) иначе очки будут от каждой WildSymbols
             for (int i = 0; i < wildSymbolIDs.Count; i++)
             {
-                if (wildSymbolIDs[i] != i)
+                if (wildSymbolIDs[i] != (CheckType == ECheckPayLinesType.CPLT_FromLeftToRight ? i : (iFirst - i)))
                 {
                     wildSymbolIDs.Clear();
                     wildSymbols.Clear();
@@ -1692,7 +1699,7 @@ public class CSlotMachinePharaohsGold2 : CSlotMachineBase
         {
             // Если бонусная игра не активна и автоспин активен - То берем выигрыш и начинаем  новые прокрутки барабанов делая задержку
             TakeWin();
-            if (!CheckTournamentsGame())
+            if (!m_IsAutoSpin)
             {
                 return;
             }
@@ -1791,6 +1798,7 @@ public class CSlotMachinePharaohsGold2 : CSlotMachineBase
         TakeButton.interactable = true; // Активация кнопки
         RiskButton.interactable = true;
         m_IsWaitingEnabled = true; // Включаем эффект ожидания 
+        if (m_WaitingCoroutine != null) StopCoroutine(m_WaitingCoroutine);
         PlayWaitingEffect();
     }
 
@@ -1817,7 +1825,7 @@ public class CSlotMachinePharaohsGold2 : CSlotMachineBase
         }
 
         m_Audio.PlayOneShot(WaitingTakeWon); // Проигрывание аудио клипа - Ожидания о нажатии кнопки Take Win
-        StartCoroutine(DelayAction(PlayWaitingEffectTime, () =>
+        m_WaitingCoroutine = StartCoroutine(DelayAction(PlayWaitingEffectTime, () =>
         {
             PlayWaitingEffect();
         }));

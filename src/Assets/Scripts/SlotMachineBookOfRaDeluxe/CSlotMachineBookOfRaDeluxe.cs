@@ -164,6 +164,7 @@ public class CSlotMachineBookOfRaDeluxe : CSlotMachineBase {
 	private bool						m_CanContinueSpin;					                        // признак того, что можно продолжить вращение при выпадении скаттеров.
 
 	private bool						m_IsWaitingEnabled;					                        // признак того, что играет мигание кнопок "TAKE" и "RISK".
+	private Coroutine					m_WaitingCoroutine;
 	private float						PlayWaitingEffectTime = 2.0f;		                        // время мигания кнопок "TAKE" и "RISK".
 
 	private AudioSource					m_Audio;							                        // аудио источник, для воспроизведения стандартных аудио эффектов.
@@ -231,6 +232,7 @@ public class CSlotMachineBookOfRaDeluxe : CSlotMachineBase {
                 StartSpin();
             } else {
                 m_IsBonusGameActive = false;
+                SetCurrentReel(false);
             }
         }
 
@@ -589,6 +591,7 @@ public class CSlotMachineBookOfRaDeluxe : CSlotMachineBase {
 			m_WinSum = 0;
 			WinText.text = UserManager.Instance.FormatCredits(m_WinSum);
 			SetTournamentsWin(m_WinSum);
+			SavePlayerStates();
             m_Audio.PlayOneShot(RiskLost);
 		} else {
 			TakeButton.interactable = true;
@@ -598,6 +601,7 @@ public class CSlotMachineBookOfRaDeluxe : CSlotMachineBase {
 			m_WinSum *= 2;
 			WinText.text = UserManager.Instance.FormatCredits(m_WinSum);
 			SetTournamentsWin(m_WinSum);
+			SavePlayerStates();
 			m_Audio.PlayOneShot(RiskWon);
 		}
 	}
@@ -825,7 +829,7 @@ public class CSlotMachineBookOfRaDeluxe : CSlotMachineBase {
             if (m_AdsSystem != null) {
                 m_AdsSystem.ShowVideo();
             }
-            return true;
+            return CheckCredits();
 		}
 		return true;
 	}
@@ -1007,6 +1011,9 @@ public class CSlotMachineBookOfRaDeluxe : CSlotMachineBase {
 	private void CheckPayLines() {
 		m_WonLinesIndex = 0;
 		m_IsWonEffectEnabled = false;
+		foreach (var WonLine in m_WonLines)
+			if (System.Array.IndexOf(m_PayLines, WonLine.m_PayLine) < 0)
+				Destroy(WonLine.m_PayLine.gameObject);
 		m_WonLines.Clear();
 
 		for (int i = 0; i < m_ActivePayLinesCount; ++i) {
@@ -1068,7 +1075,7 @@ public class CSlotMachineBookOfRaDeluxe : CSlotMachineBase {
 			long lineCost = (long)lineIcon.GetCost(lineCount) * GetBet();
 			long wildCost = 0;
 			if (wildCount != 0)
-				wildCost = (long)wildIcons[0].GetCost(wildCount) * GetBet() * m_ActivePayLinesCount;
+				wildCost = (long)wildIcons[0].GetCost(wildCount) * GetBet();
 
 			if (lineCost > wildCost) {
 				float winTime = WonEffectTime;
@@ -1277,7 +1284,7 @@ public class CSlotMachineBookOfRaDeluxe : CSlotMachineBase {
                 }));
             } else if (m_IsAutoSpin) {
                 TakeWin();
-                if (!CheckTournamentsGame())
+                if (!m_IsAutoSpin)
                     return;
                 StartCoroutine(DelayAction(AutoSpinTimeout, () => {
                     StartSpin();
@@ -1341,6 +1348,7 @@ public class CSlotMachineBookOfRaDeluxe : CSlotMachineBase {
 				cells.Add(new Vector2(i, j));
                 wildIcons.Add(icon);
                 wildCells.Add(i);
+                break;
             }
 		}
 
@@ -1470,6 +1478,7 @@ public class CSlotMachineBookOfRaDeluxe : CSlotMachineBase {
 		RiskButton.interactable = true;
 		m_IsWaitingEnabled = true;
 
+		if (m_WaitingCoroutine != null) StopCoroutine(m_WaitingCoroutine);
 		PlayWaitingEffect();
 	}
 
@@ -1486,7 +1495,7 @@ public class CSlotMachineBookOfRaDeluxe : CSlotMachineBase {
 			}));
 		}
 		m_Audio.PlayOneShot(WaitingTakeWon);
-		StartCoroutine(DelayAction(PlayWaitingEffectTime, () => {
+		m_WaitingCoroutine = StartCoroutine(DelayAction(PlayWaitingEffectTime, () => {
 			PlayWaitingEffect();
 		}));
 	}

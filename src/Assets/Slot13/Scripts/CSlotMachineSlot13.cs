@@ -171,6 +171,7 @@ public class CSlotMachineSlot13 : CSlotMachineBase
     private bool               m_CanContinueSpin;
 
     private bool               m_IsWaitingEnabled;
+    private Coroutine          m_WaitingCoroutine;
 
     private AudioSource        m_Audio;
     private AudioSource        m_BonusBackAudio;
@@ -247,6 +248,7 @@ public class CSlotMachineSlot13 : CSlotMachineBase
             else
             {
                 m_IsBonusGameActive = false;
+                SetCurrentReel(false);
             }
         }
 
@@ -700,6 +702,7 @@ public class CSlotMachineSlot13 : CSlotMachineBase
             m_WinSum = 0;
             WinText.text = UserManager.Instance.FormatCredits(m_WinSum);
             SetTournamentsWin(m_WinSum);
+            SavePlayerStates();
 
             m_Audio.PlayOneShot(RiskLost);
         }
@@ -716,6 +719,7 @@ public class CSlotMachineSlot13 : CSlotMachineBase
             m_WinSum *= 2;
             WinText.text = UserManager.Instance.FormatCredits(m_WinSum);
             SetTournamentsWin(m_WinSum);
+            SavePlayerStates();
 
             m_Audio.PlayOneShot(RiskWon);
         }
@@ -998,7 +1002,7 @@ public class CSlotMachineSlot13 : CSlotMachineBase
                 m_AdsSystem.ShowVideo();
             }
 
-            return true;
+            return CheckCredits();
         }
 
         return true;
@@ -1201,6 +1205,9 @@ public class CSlotMachineSlot13 : CSlotMachineBase
 
         m_WonLinesIndex = 0;
         m_IsWonEffectEnabled = false;
+        foreach (var WonLine in m_WonLines)
+            if (System.Array.IndexOf(m_PayLines, WonLine.m_PayLine) < 0)
+                Destroy(WonLine.m_PayLine.gameObject);
         m_WonLines.Clear();
 
         for (int i = 0; i < m_ActivePayLinesCount; i++)
@@ -1299,7 +1306,7 @@ public class CSlotMachineSlot13 : CSlotMachineBase
 
             for (int index = 0; index < WildSymbolPos.Count; index++)
             {
-                if (WildSymbolPos[index] != index)
+                if (WildSymbolPos[index] != ((CheckType == ECheckPayLinesType.CPLT_FromLeftToRight) ? index : FirstIndex - index))
                 {
                     WildSymbolPos.Clear();
                     WildSymbols.Clear();
@@ -1718,7 +1725,7 @@ public class CSlotMachineSlot13 : CSlotMachineBase
         {
             TakeWin();
 
-            if (!CheckTournamentsGame())
+            if (!m_IsAutoSpin)
             {
                 return;
 
@@ -1802,6 +1809,7 @@ public class CSlotMachineSlot13 : CSlotMachineBase
         TakeButton.interactable = true;
         RiskButton.interactable = true;
         m_IsWaitingEnabled = true;
+        if (m_WaitingCoroutine != null) StopCoroutine(m_WaitingCoroutine);
         PlayWaitingEffect();
     }
 
@@ -1828,7 +1836,7 @@ public class CSlotMachineSlot13 : CSlotMachineBase
 
         m_Audio.PlayOneShot(WaitingTakeWon);
 
-        StartCoroutine(DelayAction(PlayWaitingEffectTime, () =>
+        m_WaitingCoroutine = StartCoroutine(DelayAction(PlayWaitingEffectTime, () =>
         {
             PlayWaitingEffect();
         }));

@@ -132,6 +132,7 @@ public class CSlotMachineBookOfRa : CSlotMachineBase
 	private bool									m_CanContinueSpin;
 
 	private bool									m_IsWaitingEnabled;
+	private Coroutine								m_WaitingCoroutine;
 	private float									PlayWaitingEffectTime = 2.0f;
 
 	private EEffectType								m_CheatEffectType	= EEffectType.ET_Grayscale;
@@ -205,6 +206,7 @@ public class CSlotMachineBookOfRa : CSlotMachineBase
             else
             {
                 m_IsBonusGameActive						= false;
+                SetCurrentReel(false);
             }
 		}
 		if(m_IsTournamentActive)
@@ -585,6 +587,7 @@ public class CSlotMachineBookOfRa : CSlotMachineBase
 			m_WinSum									= (ObscuredLong)(long)0;
 			WinText.text								= UserManager.Instance.FormatCredits((long)m_WinSum);
 			SetTournamentsWin(m_WinSum);
+			SavePlayerStates();
 			m_Audio.PlayOneShot(RiskLost);
 		}
 		else
@@ -600,6 +603,7 @@ public class CSlotMachineBookOfRa : CSlotMachineBase
 			m_WinSum									= m_WinSum * 2;
 			WinText.text								= UserManager.Instance.FormatCredits((long)m_WinSum);
 			SetTournamentsWin(m_WinSum);
+			SavePlayerStates();
 
 			m_Audio.PlayOneShot(RiskWon);
 		}
@@ -829,7 +833,7 @@ public class CSlotMachineBookOfRa : CSlotMachineBase
 			{
 				m_AdsSystem.ShowVideo();
 			}
-			return true;
+			return CheckCredits();
 		}
 		return true;
 	}
@@ -1012,6 +1016,9 @@ public class CSlotMachineBookOfRa : CSlotMachineBase
 	{
 		m_WonLinesIndex										= 0;
 		m_IsWonEffectEnabled								= false;
+		foreach (var WonLine in m_WonLines)
+			if (System.Array.IndexOf(m_PayLines, WonLine.m_PayLine) < 0)
+				Destroy(WonLine.m_PayLine.gameObject);
 		m_WonLines.Clear();
 
 		for(int i = 0; i < m_ActivePayLinesCount; i++)
@@ -1087,7 +1094,7 @@ public class CSlotMachineBookOfRa : CSlotMachineBase
 			long ScatterWon							= 0;
 			if(ScatterSymbolsFromStart != 0)
 			{
-				ScatterWon								= (long)ScatterIconsFromStart[0].GetCost(ScatterSymbolsFromStart) * GetBet() * m_ActivePayLinesCount;
+				ScatterWon								= (long)ScatterIconsFromStart[0].GetCost(ScatterSymbolsFromStart) * GetBet();
 			}
 
 			if(IntegerWon > ScatterWon)
@@ -1340,7 +1347,7 @@ public class CSlotMachineBookOfRa : CSlotMachineBase
 		{
 			TakeWin();
 			// если время закончилось, прерываем игру
-			if(!CheckTournamentsGame())
+			if(!m_IsAutoSpin)
 			{
 				return;
 			}
@@ -1409,6 +1416,7 @@ public class CSlotMachineBookOfRa : CSlotMachineBase
 				ScatterCells.Add(new Vector2(x, y));
 				BonusIcons.Add(Icon);
 				BonusSymbolsIndex.Add(x);
+				break;
 			}
         }
 		int BonusCount					= BonusIcons.Count;
@@ -1546,6 +1554,7 @@ public class CSlotMachineBookOfRa : CSlotMachineBase
 		RiskButton.interactable						= true;
 
 		m_IsWaitingEnabled							= true;
+		if (m_WaitingCoroutine != null) StopCoroutine(m_WaitingCoroutine);
 		PlayWaitingEffect();
 		
 	}
@@ -1570,7 +1579,7 @@ public class CSlotMachineBookOfRa : CSlotMachineBase
 
 		m_Audio.PlayOneShot(WaitingTakeWon);
 
-		StartCoroutine(DelayAction(PlayWaitingEffectTime, () =>
+		m_WaitingCoroutine = StartCoroutine(DelayAction(PlayWaitingEffectTime, () =>
 		{
 			PlayWaitingEffect();
 		}));

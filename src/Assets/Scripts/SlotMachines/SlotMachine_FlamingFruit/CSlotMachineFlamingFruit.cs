@@ -125,6 +125,7 @@ public class CSlotMachineFlamingFruit : CSlotMachineBase
     private AudioSource m_BonusBackAudio = null;
     private float PlayWaitingEffectTime = 2.0f;
     private bool m_IsWaitingEnabled = false;
+    private Coroutine m_WaitingCoroutine;
     [HideInInspector]
     public AudioSource m_ButtonsAudio = null;
     private EEffectType m_CheatEffectType = EEffectType.ET_Grayscale;
@@ -538,6 +539,7 @@ public class CSlotMachineFlamingFruit : CSlotMachineBase
             WinText.text = UserManager.Instance.FormatCredits(m_WinSum);
 
             SetTournamentsWin(m_WinSum);
+            SavePlayerStates();
             
             m_Audio.PlayOneShot(RiskLost);
         }
@@ -553,6 +555,7 @@ public class CSlotMachineFlamingFruit : CSlotMachineBase
             WinText.text = UserManager.Instance.FormatCredits(m_WinSum);
 
             SetTournamentsWin(m_WinSum);
+            SavePlayerStates();
 
             m_Audio.PlayOneShot(RiskWon);
         }
@@ -784,7 +787,7 @@ public class CSlotMachineFlamingFruit : CSlotMachineBase
         {
             m_Credits = 1000;
             CreditsText.text = m_Credits.ToString();
-            return true;
+            return CheckCredits();
         }
         return true;
     }
@@ -942,6 +945,9 @@ public class CSlotMachineFlamingFruit : CSlotMachineBase
         long BonusMultoplyFactor = IsBonusGameActive() ? 3 : 1;
         m_WonLinesIndex = 0;
         m_IsWonEffectEnabled = false;
+        foreach (var WonLine in m_WonLines)
+            if (System.Array.IndexOf(m_PayLines, WonLine.m_PayLine) < 0)
+                Destroy(WonLine.m_PayLine.gameObject);
         m_WonLines.Clear();
 
         for (int j = 0; j < m_ActivePayLinesCount; ++j)
@@ -1292,7 +1298,7 @@ public class CSlotMachineFlamingFruit : CSlotMachineBase
                 else if (m_IsAutoSpin)
                 {
                     TakeWin();
-                    if(CheckTournamentsGame() == false)
+                    if(m_IsAutoSpin == false)
                         return;
 
                     StartCoroutine(DelayAction(AutoSpinTimeout, () =>
@@ -1359,6 +1365,7 @@ public class CSlotMachineFlamingFruit : CSlotMachineBase
         TakeButton.interactable = true;
         RiskButton.interactable = true;
         m_IsWaitingEnabled = true;
+        if (m_WaitingCoroutine != null) StopCoroutine(m_WaitingCoroutine);
         PlayWaitingEffect();
     }
 
@@ -1380,7 +1387,7 @@ public class CSlotMachineFlamingFruit : CSlotMachineBase
         }
 
         m_Audio.PlayOneShot(WaitingTakeWon);
-        StartCoroutine(DelayAction(PlayWaitingEffectTime, () =>
+        m_WaitingCoroutine = StartCoroutine(DelayAction(PlayWaitingEffectTime, () =>
                     { 
                         PlayWaitingEffect();
                     }));

@@ -124,6 +124,7 @@ public class CSlotMachineDolphinAndPearls : CSlotMachineBase
 	private int m_ScatterCount = 0;
 	private bool m_CanContinueSpin;
 	private bool m_IsWaitingEnabled;
+	private Coroutine m_WaitingCoroutine;
 	private int ShortWonEffectIconCount = 2;
 	private int ExtraWonEffectIconCount = 5;
 	private AudioSource m_Audio;
@@ -179,6 +180,7 @@ public class CSlotMachineDolphinAndPearls : CSlotMachineBase
 			else
 			{
 				m_IsBonusGameActive = false;
+				SetCurrentReel(false);
 			}
 		}
 
@@ -581,6 +583,7 @@ public class CSlotMachineDolphinAndPearls : CSlotMachineBase
 			m_WinSum = 0;
 			WinText.text = UserManager.Instance.FormatCredits(m_WinSum);
 			SetTournamentsWin(m_WinSum);
+			SavePlayerStates();
 			m_Audio.PlayOneShot(RiskLost);
 		}
 		else
@@ -593,6 +596,7 @@ public class CSlotMachineDolphinAndPearls : CSlotMachineBase
 			m_WinSum *= 2;
 			WinText.text = UserManager.Instance.FormatCredits(m_WinSum);
 			SetTournamentsWin(m_WinSum);
+			SavePlayerStates();
 			m_Audio.PlayOneShot(RiskWon);
 		}
 	}
@@ -843,7 +847,7 @@ public class CSlotMachineDolphinAndPearls : CSlotMachineBase
 			if (m_AdsSystem != null)
 				m_AdsSystem.ShowVideo();
 			
-			return true;	
+			return CheckCredits();	
 		}
 		return true;
 	}
@@ -1010,6 +1014,9 @@ public class CSlotMachineDolphinAndPearls : CSlotMachineBase
 
 		m_WonLinesIndex = 0;
 		m_IsWonEffectEnabled = false;
+		foreach (var WonLine in m_WonLines)
+			if (System.Array.IndexOf(m_PayLines, WonLine.m_PayLine) < 0)
+				Destroy(WonLine.m_PayLine.gameObject);
 		m_WonLines.Clear();
 		for (int i = 0; i < m_ActivePayLinesCount; ++i)
 		{
@@ -1081,7 +1088,7 @@ public class CSlotMachineDolphinAndPearls : CSlotMachineBase
 
 			for (int j = 0; j < wildSpinedReels.Count; ++j)
 			{
-				if (wildSpinedReels[j] != j)
+				if (wildSpinedReels[j] != (CheckType == ECheckPayLinesType.CPLT_FromLeftToRight ? j : startIndex - j))
 				{
 					wildSpinedReels.Clear();
 					wildPayLineSymbols.Clear();
@@ -1377,7 +1384,7 @@ public class CSlotMachineDolphinAndPearls : CSlotMachineBase
 				else if (m_IsAutoSpin)
 				{
 					TakeWin();
-					if (!CheckTournamentsGame())
+					if (!m_IsAutoSpin)
 						return;
 
 					StartCoroutine(DelayAction(AutoSpinTimeout, () =>
@@ -1454,6 +1461,7 @@ public class CSlotMachineDolphinAndPearls : CSlotMachineBase
 		RiskButton.interactable = true;
 
 		m_IsWaitingEnabled = true;
+		if (m_WaitingCoroutine != null) StopCoroutine(m_WaitingCoroutine);
 		PlayWaitingEffect();
 	}
 
@@ -1476,7 +1484,7 @@ public class CSlotMachineDolphinAndPearls : CSlotMachineBase
 		}
 
 		m_Audio.PlayOneShot(WaitingTakeWon);
-		StartCoroutine(DelayAction(PlayWaitingEffectTime, () =>
+		m_WaitingCoroutine = StartCoroutine(DelayAction(PlayWaitingEffectTime, () =>
 		{
 			PlayWaitingEffect();
 		}));

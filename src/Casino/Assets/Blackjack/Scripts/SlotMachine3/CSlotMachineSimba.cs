@@ -188,6 +188,7 @@ public class CSlotMachineSimba : CSlotMachineBase
     private int m_ScatterCount;
     private bool m_CanContinueSpin;
     private bool m_IsWaitingEnabled;
+    private Coroutine m_WaitingCoroutine;
 
     private ObscuredBool m_IsBonusGameActive = false;
     private ObscuredInt m_BonusIconType = -1;
@@ -257,6 +258,7 @@ public class CSlotMachineSimba : CSlotMachineBase
             else
             {
                 m_IsBonusGameActive = false;
+                SetCurrentReel(false);
             }
         }
 
@@ -743,6 +745,7 @@ public class CSlotMachineSimba : CSlotMachineBase
             m_WinSum = 0;
             WinText.text = UserManager.Instance.FormatCredits(m_WinSum);
             SetTournamentsWin(m_WinSum);
+            SavePlayerStates();
             m_Audio.PlayOneShot(RiskLost);
         }
         else
@@ -755,6 +758,7 @@ public class CSlotMachineSimba : CSlotMachineBase
                 m_WinSum *= 2;
                 WinText.text = UserManager.Instance.FormatCredits(m_WinSum);
                 SetTournamentsWin(m_WinSum);
+                SavePlayerStates();
                 m_Audio.PlayOneShot(RiskWon);
             }
         }
@@ -1015,6 +1019,7 @@ public class CSlotMachineSimba : CSlotMachineBase
 
         if (CurrentLinesLevel != LinesLevel)
         {
+            m_ActivePayLinesCount = (int)Math.Pow(3, LinesLevel);
             ShowDisableCells();
         }
 
@@ -1030,7 +1035,7 @@ public class CSlotMachineSimba : CSlotMachineBase
                 m_AdsSystem.ShowVideo();
             }
 
-            return true;
+            return CheckCredits();
         }
 
         return true;
@@ -1276,6 +1281,9 @@ public class CSlotMachineSimba : CSlotMachineBase
 
         m_WonLinesIndex = 0;
         m_IsWonEffectEnabled = false;
+        foreach (var WonLine in m_WonLines)
+            if (System.Array.IndexOf(m_PayLines, WonLine.m_PayLine) < 0)
+                Destroy(WonLine.m_PayLine.gameObject);
         m_WonLines.Clear();
 
         for (int lineIndex = 0; lineIndex < m_ActivePayLinesCount; ++lineIndex)
@@ -1706,7 +1714,7 @@ public class CSlotMachineSimba : CSlotMachineBase
             else if (m_IsAutoSpin)
             {
                 TakeWin();
-                if (!CheckTournamentsGame())
+                if (!m_IsAutoSpin)
                 {
                     return;
                 }
@@ -1784,6 +1792,7 @@ public class CSlotMachineSimba : CSlotMachineBase
         RiskButton.interactable = true;
 
         m_IsWaitingEnabled = true;
+        if (m_WaitingCoroutine != null) StopCoroutine(m_WaitingCoroutine);
         PlayWaitingEffect();
     }
 
@@ -1805,7 +1814,7 @@ public class CSlotMachineSimba : CSlotMachineBase
         }
 
         m_Audio.PlayOneShot(WaitingTakeWon);
-        StartCoroutine(DelayAction(PlayWaitingEffectTime, () =>
+        m_WaitingCoroutine = StartCoroutine(DelayAction(PlayWaitingEffectTime, () =>
         {
             PlayWaitingEffect();
         }));

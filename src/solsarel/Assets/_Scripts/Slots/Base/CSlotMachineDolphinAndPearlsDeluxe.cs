@@ -135,6 +135,7 @@ public class CSlotMachineDolphinAndPearlsDeluxe : CSlotMachineBase
 	private bool m_CanContinueSpin;
 	private float PlayWaitingEffectTime = 2.0f;
 	private bool m_IsWaitingEnabled = false;
+	private Coroutine m_WaitingCoroutine;
 	private AudioSource m_Audio;
 	private AudioSource m_BonusBackAudio;
 
@@ -191,6 +192,7 @@ public class CSlotMachineDolphinAndPearlsDeluxe : CSlotMachineBase
 				StartSpin ();
 			} else {
 				m_IsBonusGameActive = false;
+				SetCurrentReel (false);
 			}
 		}
 
@@ -538,6 +540,7 @@ public class CSlotMachineDolphinAndPearlsDeluxe : CSlotMachineBase
 			m_WinSum = 0;
 			WinText.text = UserManager.Instance.FormatCredits (m_WinSum);
 			SetTournamentsWin (m_WinSum);
+			SavePlayerStates ();
 			m_Audio.PlayOneShot (RiskLost);
 		} else {
 			TakeButton.interactable = true;
@@ -549,6 +552,7 @@ public class CSlotMachineDolphinAndPearlsDeluxe : CSlotMachineBase
 			m_WinSum *= 2;
 			WinText.text = UserManager.Instance.FormatCredits (m_WinSum);
 			SetTournamentsWin (m_WinSum);
+			SavePlayerStates ();
 			m_Audio.PlayOneShot (RiskWon);
 		}
 	}
@@ -762,7 +766,7 @@ public class CSlotMachineDolphinAndPearlsDeluxe : CSlotMachineBase
 			CreditsText.text = UserManager.Instance.FormatCredits (m_Credits);
 			if (m_AdsSystem != null)
 				m_AdsSystem.ShowVideo ();
-			return true;
+			return CheckCredits ();
 		}
 
 		return true;
@@ -915,6 +919,9 @@ public class CSlotMachineDolphinAndPearlsDeluxe : CSlotMachineBase
 
 		m_WonLinesIndex = 0;
 		m_IsWonEffectEnabled = false;
+		foreach (var WonLine in m_WonLines)
+			if (System.Array.IndexOf (m_PayLines, WonLine.m_PayLine) < 0)
+				Destroy (WonLine.m_PayLine.gameObject);
 		m_WonLines.Clear ();
 
 		// For Common Lines
@@ -986,7 +993,7 @@ public class CSlotMachineDolphinAndPearlsDeluxe : CSlotMachineBase
 			}
 
 			for (int q = 0; q < wonIndicesWild.Count; q++) {
-				if (wonIndicesWild [q] != q) {
+				if (wonIndicesWild [q] != (CheckType == ECheckPayLinesType.CPLT_FromLeftToRight ? q : startIndex - q)) {
 					wonIndicesWild.Clear ();
 					wonSymbolsWild.Clear ();
 				}
@@ -1249,7 +1256,7 @@ public class CSlotMachineDolphinAndPearlsDeluxe : CSlotMachineBase
 				}));
 			} else if (m_IsAutoSpin) {
 				TakeWin ();
-				if (!CheckTournamentsGame ())
+				if (!m_IsAutoSpin)
 					return;
 				StartCoroutine (DelayAction (AutoSpinTimeout, () => {
 					StartSpin ();
@@ -1309,6 +1316,7 @@ public class CSlotMachineDolphinAndPearlsDeluxe : CSlotMachineBase
 		TakeButton.interactable = true;
 		RiskButton.interactable = true;
 		m_IsWaitingEnabled = true;
+		if (m_WaitingCoroutine != null) StopCoroutine (m_WaitingCoroutine);
 		PlayWaitingEffect ();
 	}
 
@@ -1327,7 +1335,7 @@ public class CSlotMachineDolphinAndPearlsDeluxe : CSlotMachineBase
 			}));
 		}
 		m_Audio.PlayOneShot (WaitingTakeWon);
-		StartCoroutine (DelayAction (PlayWaitingEffectTime, () => {
+		m_WaitingCoroutine = StartCoroutine (DelayAction (PlayWaitingEffectTime, () => {
 			PlayWaitingEffect ();
 		}));
 	}
