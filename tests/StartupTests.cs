@@ -102,6 +102,15 @@ public class StartupTests : Play
 	}
 
 	[Fact]
+	public void ShowOnExitQuitsOnEscapeWhenTheServerHasNoPromo ()
+	{
+		StartServer ("{ }");
+		Engine.SwitchScene ("FirstScene");
+		Run ("set CrossPromoControllerScript.ShowOnStart false", "set CrossPromoControllerScript.ShowOnExit true", "wait 1", "key Escape", "wait 0.5");
+		Assert.True (Engine.QuitRequested);
+	}
+
+	[Fact]
 	public void RequiredUpdateHidesTheLobbyAndOffersNoPlay ()
 	{
 		StartServer ("{ }");
@@ -132,6 +141,19 @@ public class StartupTests : Play
 		Run ("scene Lobby", "wait 0.5");
 		Assert.False (Obj ("UpdatePanel").activeSelf);
 		Assert.True (Obj ("SlotsButton").activeSelf);
+	}
+
+	[Fact]
+	public void AVersionIsComparedPartByPart ()
+	{
+		Application.version = "1.9";
+		try {
+			Engine.SwitchScene ("FirstScene");
+			Run ("set UserManager.RecommendedMinVersion 1.10", "wait 0.5");
+			Assert.True (Obj ("UpdatePanel").activeSelf);
+		} finally {
+			Application.version = "1.0";
+		}
 	}
 
 	[Fact]

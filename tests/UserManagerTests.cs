@@ -6,12 +6,12 @@ public class UserManagerTests : Play
 {
 	[Theory]
 	[InlineData (999L, "999")]
-	[InlineData (1500L, "1,500K")]
-	[InlineData (2500000L, "2,500M")]
-	[InlineData (3000000000L, "3,000B")]
-	[InlineData (4000000000000L, "4,000T")]
+	[InlineData (1500L, "1,500")]
+	[InlineData (2500000L, "2,500K")]
+	[InlineData (3000000000L, "3,000M")]
+	[InlineData (4000000000000L, "4,000B")]
 	[InlineData (5000000000000000L, "5000T")]
-	public void FormatCreditsKeepsEachRangeAsTheCodeWritesIt (long _Value, string _Text)
+	public void FormatCreditsShowsEachRangeInTheUnitBelow (long _Value, string _Text)
 	{
 		Assert.Equal (_Text, UserManager.Instance.FormatCredits (_Value));
 	}

@@ -135,6 +135,7 @@ public class CheckBlockControllerScript : MonoBehaviour {
         else
         {
             Debug.Log("Error=" + w.error);
+            w.Dispose();
             Callback(string.Empty, false);
         }
     }
@@ -159,6 +160,7 @@ public class CheckBlockControllerScript : MonoBehaviour {
         else
         {
             Debug.Log("Error=" + w.error);
+            w.Dispose();
             Callback(false);
         }
     }    
@@ -183,6 +185,7 @@ public class CheckBlockControllerScript : MonoBehaviour {
         else
         {
             Debug.Log("Error=" + w.error);
+            w.Dispose();
             Callback(string.Empty, false);
         }
     }

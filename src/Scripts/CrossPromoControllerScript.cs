@@ -38,13 +38,22 @@ public class CrossPromoControllerScript : MonoBehaviour {
             {
                 CrossPromoDTO Value = new CrossPromoDTO();
                 Value = JsonConvert.DeserializeObject<CrossPromoDTO>(ClearResult(json));
+                if(Value == null)
+                {
+                    // no promo in the answer
+                    if(ProcessShowingOnExit)
+                    {
+                        Application.Quit();
+                    }
+                    return;
+                }
                 StoreAppUrl = Value.store_url;
                 CrossPromoLogId = Value.crosspromo_log_id;
                 ConnectId = Value.connect_id;
                 ObscuredPrefs.SetLong("ConnectId", ConnectId);
                 ObscuredPrefs.Save();
 
-                if(Value.banner_url != string.Empty && Value.store_url != string.Empty && Value.connect_id != 0 && Value.crosspromo_id != 0 && Value.crosspromo_log_id != 0)
+                if(!string.IsNullOrEmpty(Value.banner_url) && !string.IsNullOrEmpty(Value.store_url) && Value.connect_id != 0 && Value.crosspromo_id != 0 && Value.crosspromo_log_id != 0)
                 {
                     ShowBanner(Value.banner_url);
                 }
@@ -186,6 +195,7 @@ public class CrossPromoControllerScript : MonoBehaviour {
         else
         {
             Debug.Log("Error=" + w.error);
+            w.Dispose();
             Callback(string.Empty, false);
         }
     }
@@ -205,6 +215,7 @@ public class CrossPromoControllerScript : MonoBehaviour {
         form.AddField("rand", System.Guid.NewGuid().ToString());
         WWW w = new WWW(url, form);
         yield return w;
+        w.Dispose();
     }
 
     #endregion

@@ -1,6 +1,7 @@
 // Stand-in for the publisher's cross-promo / move-traffic server (the game's Setting.ServerUrl): a plain HTTP
 // server on 127.0.0.1 that answers the five calls the game makes, in the JSON its DTOs read (wrapped in [ ]),
-// from a small config file and what it was sent since it started. It also serves the banner image.
+// from a small config file and what it was sent since it started (a config without a promo answers [null]).
+// It also serves the banner image.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -133,7 +134,9 @@ public class PromoServer
 		int connectId;
 		if (!int.TryParse (_ConnectId, out connectId) || connectId == 0)
 			connectId = ++m_LastConnectId;
-		JObject promo = (JObject)m_Config ["promo"] ?? new JObject ();
+		JObject promo = (JObject)m_Config ["promo"];
+		if (promo == null)
+			return null;
 		string banner = (string)promo ["banner_file"];
 		return new {
 			banner_url = string.IsNullOrEmpty (banner) ? "" : Url + banner,

@@ -28,30 +28,36 @@ public class UpdateControllerScript : MonoBehaviour
 			return;
 		}	
 			
-		float CurrentVesion = 0;
-		if (!float.TryParse (Application.version, out CurrentVesion)) {
-			CurrentVesion = 0;
+		Version CurrentVesion = new Version ();
+		if (!TryParseVersion (Application.version, out CurrentVesion)) {
+			CurrentVesion = new Version ();
 		}
 
-		float RecommendedMinVersion = 0;
-		if (!float.TryParse (UserManager.Instance.RecommendedMinVersion, out RecommendedMinVersion)) {
-			RecommendedMinVersion = 0;
+		Version RecommendedMinVersion = new Version ();
+		if (!TryParseVersion (UserManager.Instance.RecommendedMinVersion, out RecommendedMinVersion)) {
+			RecommendedMinVersion = new Version ();
 		}
 
-		float RequiredMinVersion = 0;
-		if (!float.TryParse (UserManager.Instance.RequiredMinVersion, out RequiredMinVersion)) {
-			RequiredMinVersion = 0;
+		Version RequiredMinVersion = new Version ();
+		if (!TryParseVersion (UserManager.Instance.RequiredMinVersion, out RequiredMinVersion)) {
+			RequiredMinVersion = new Version ();
 		}
 
 		Debug.Log ("CurrentVesion=" + CurrentVesion.ToString () + " RecommendedMinVersion=" + RecommendedMinVersion.ToString () + " RequiredMinVersion=" + RequiredMinVersion.ToString ());
 
 		ContentParent.gameObject.SetActive (false);
 		MessageRawImage.gameObject.SetActive (false);
-		if ((CurrentVesion != 0) && (RequiredMinVersion != 0) && (CurrentVesion < RequiredMinVersion)) {
+		if ((CurrentVesion != new Version ()) && (RequiredMinVersion != new Version ()) && (CurrentVesion < RequiredMinVersion)) {
 			StartCoroutine (ShowRequiredUpdateDialog ());
-		} else if ((CurrentVesion != 0) && (RecommendedMinVersion != 0) && (CurrentVesion < RecommendedMinVersion)) {
+		} else if ((CurrentVesion != new Version ()) && (RecommendedMinVersion != new Version ()) && (CurrentVesion < RecommendedMinVersion)) {
 			StartCoroutine (ShowRecommendedUpdateDialog ());
 		}
+	}
+
+	// A version compares part by part ("1.10" is after "1.9"), in any locale; a whole number is that major version.
+	static bool TryParseVersion (string _Text, out Version _Version)
+	{
+		return Version.TryParse (_Text != null && _Text.IndexOf ('.') < 0 ? _Text + ".0" : _Text, out _Version);
 	}
 
 	IEnumerator ShowRequiredUpdateDialog ()

@@ -369,7 +369,7 @@ public class UserManager : MonoBehaviour
 		Texture2D tempPic = new Texture2D (25, 25);
 		www.LoadImageIntoTexture (tempPic);
 		Sprite Avatar = Sprite.Create (tempPic, new Rect (0, 0, tempPic.width, tempPic.height), new Vector2 (0.5f, 0.5f), 100);
-		m_CasheAvatars.Add (_FBId, Avatar);
+		m_CasheAvatars [_FBId] = Avatar;
 		_Callback (Avatar);
 	}
 
@@ -392,13 +392,13 @@ public class UserManager : MonoBehaviour
 		if (Value >= 1000000000000000) {
 			return (Value / 1000000000000).ToString ("##") + "T";
 		} else if (Value >= 1000000000000) {
-			return (Value / 1000000000).ToString ("#,#") + "T";
+			return (Value / 1000000000).ToString ("#,#") + "B";
 		} else if (Value >= 1000000000) {
-			return (Value / 1000000).ToString ("#,#") + "B";
+			return (Value / 1000000).ToString ("#,#") + "M";
 		} else if (Value >= 1000000) {
-			return (Value / 1000).ToString ("#,#") + "M";
+			return (Value / 1000).ToString ("#,#") + "K";
 		} else if (Value >= 1000) {
-			return (Value / 1).ToString ("#,#") + "K";
+			return (Value / 1).ToString ("#,#");
 		}
 		return Value.ToString ("#,#");
 	}
