@@ -1121,8 +1121,7 @@ public class CSlotMachinePoseidonsTreasures : CSlotMachineBase
 
     public override Vector2 CoordToPos(Vector2 _Coord)
     {
-        Vector2 Pos = new Vector2((_Coord.x - CSlotMachineBase.ReelsCount / 2) * CellSize.x, (_Coord.y - CSlotMachineBase.SymbolsCount / 2) * CellSize.y);
-        return Pos;
+        return new Vector2((_Coord.x - CSlotMachineBase.ReelsCount / 2) * CellSize.x, (_Coord.y - CSlotMachineBase.SymbolsCount / 2) * CellSize.y);
     }
 
     public override Single GetLeftLabelPositionYOffset(Int32 _SymbolIndex)
@@ -1277,10 +1276,10 @@ public class CSlotMachinePoseidonsTreasures : CSlotMachineBase
 
         // Scatter
         List<Vector2> Cells = new List<Vector2>();
-        List<Int32> Indices2 = new List<Int32>();
-        List<CSymbolPoseidonsTreasures> Symbols2 = new List<CSymbolPoseidonsTreasures>();
+        List<Int32> ScatterIndices = new List<Int32>();
+        List<CSymbolPoseidonsTreasures> ScatterIcons = new List<CSymbolPoseidonsTreasures>();
 
-        Int32 Index2 = 0;
+        Int32 ScatterCount = 0;
 
         for (Int32 i = 0; i < CSlotMachineBase.ReelsCount; i++)
         {
@@ -1293,20 +1292,20 @@ public class CSlotMachinePoseidonsTreasures : CSlotMachineBase
 
                 Cells.Add(new Vector2(i, j));
 
-                Symbols2.Add(Symbol);
-                Indices2.Add(Index2++);
+                ScatterIcons.Add(Symbol);
+                ScatterIndices.Add(ScatterCount++);
             }
         }
 
-        if (Symbols2.Count > 0 && Symbols2[0].GetMinSize() <= Index2) // для обычных иконок они устанавливают вручную, а вот выигращные скатерры - нет. 
+        if (ScatterIcons.Count > 0 && ScatterIcons[0].GetMinSize() <= ScatterCount) // для обычных иконок они устанавливают вручную, а вот выигращные скатерры - нет. 
         {
             SetGreyscaleIconMode();
 
             CPayLine ScatterLine = CreateScatterLine(Cells);
 
-            Int64 ScatterSum = ((Int64)Symbols2[0].GetCost(Index2) * GetBet() * m_ActivePayLinesCount);
+            Int64 ScatterSum = ((Int64)ScatterIcons[0].GetCost(ScatterCount) * GetBet() * m_ActivePayLinesCount);
 
-            m_WonLines.Add(new CWonLinePoseidonsTreasures(ScatterSum, ScatterLine, Indices2, Symbols2, ScatterEffectTime, EWonType.WT_SCATTER, m_Audio, IconsWonScatter));
+            m_WonLines.Add(new CWonLinePoseidonsTreasures(ScatterSum, ScatterLine, ScatterIndices, ScatterIcons, ScatterEffectTime, EWonType.WT_SCATTER, m_Audio, IconsWonScatter));
 
             m_WinSum += ScatterSum;
 

@@ -507,7 +507,7 @@ public class CSlotMachineSimba : CSlotMachineBase
         }
     }
 
-    int GteCorrect(int OriginY)
+    int GetCorrectY(int OriginY)
     {
         if (OriginY == 1)
         {
@@ -545,31 +545,31 @@ public class CSlotMachineSimba : CSlotMachineBase
                         {
                             //1
                             int Row = 4;
-                            int PosY = GteCorrect(index0);
+                            int PosY = GetCorrectY(index0);
                             int CellIndex = LineIndex * ReelsCount * SymbolsCount + (Row + PosY * ReelsCount);
                             PayLinesConfig.m_Cells[CellIndex] = true;
 
                             //2
                             Row = 3;
-                            PosY = GteCorrect(index1);
+                            PosY = GetCorrectY(index1);
                             CellIndex = LineIndex * ReelsCount * SymbolsCount + (Row + PosY * ReelsCount);
                             PayLinesConfig.m_Cells[CellIndex] = true;
 
                             //3
                             Row = 2;
-                            PosY = GteCorrect(index2);
+                            PosY = GetCorrectY(index2);
                             CellIndex = LineIndex * ReelsCount * SymbolsCount + (Row + PosY * ReelsCount);
                             PayLinesConfig.m_Cells[CellIndex] = true;
 
                             //4
                             Row = 1;
-                            PosY = GteCorrect(index3);
+                            PosY = GetCorrectY(index3);
                             CellIndex = LineIndex * ReelsCount * SymbolsCount + (Row + PosY * ReelsCount);
                             PayLinesConfig.m_Cells[CellIndex] = true;
 
                             //5
                             Row = 0;
-                            PosY = GteCorrect(index4);
+                            PosY = GetCorrectY(index4);
                             CellIndex = LineIndex * ReelsCount * SymbolsCount + (Row + PosY * ReelsCount);
                             PayLinesConfig.m_Cells[CellIndex] = true;
 
@@ -1239,11 +1239,9 @@ public class CSlotMachineSimba : CSlotMachineBase
 
     public override Vector2 CoordToPos(Vector2 _Coord)
     {
-        Vector2 pos = new Vector2(
+        return new Vector2(
             (_Coord.x - ReelsCount / 2) * CellSize.x,
             (_Coord.y - SymbolsCount / 2) * CellSize.y);
-
-        return pos;
     }
 
     public override float GetLeftLabelPositionYOffset(int _SymbolIndex)
@@ -1256,7 +1254,7 @@ public class CSlotMachineSimba : CSlotMachineBase
         {
             incrI = -incrI - 1;
         }
-        return (((float)incrI) / 2.0f) * delta;
+        return (incrI / 2.0f) * delta;
     }
 
     public override float GetRightLabelPositionYOffset(int _SymbolIndex)
@@ -1267,11 +1265,11 @@ public class CSlotMachineSimba : CSlotMachineBase
         m_RightLabelPositionYOffsets[_SymbolIndex] = incrI + 1;
         if ((incrI % 2) != 0)
         {
-            incrI = ((int)incrI * (-1)) - 1;
+            incrI = (incrI * (-1)) - 1;
         }
 
 
-        return (((float)incrI) / 2.0f) * delta;
+        return (incrI / 2.0f) * delta;
     }
 
     void CheckPayLines()
@@ -1371,10 +1369,10 @@ public class CSlotMachineSimba : CSlotMachineBase
             long TotalWildBet = checkForWild ? 1 : 1;
             long scoreValue = (long)firstReelSymbol.GetCost(sameSymbolsCount) * GetBet() * TotalWildBet * TotalBet;
 
-            long scoreValueNICLW = 0;
+            long scoreValueNotIncludeWild = 0;
             if (sameSymbolsNotIncludeWildCount != 0)
             {
-                scoreValueNICLW = (long)symbolsListNotIncludeWild[0].GetCost(sameSymbolsNotIncludeWildCount) * GetBet() * TotalBet;
+                scoreValueNotIncludeWild = (long)symbolsListNotIncludeWild[0].GetCost(sameSymbolsNotIncludeWildCount) * GetBet() * TotalBet;
             }
 
             // show "won" animation
@@ -1863,9 +1861,9 @@ public class CSlotMachineSimba : CSlotMachineBase
             m_Credits = ObscuredPrefs.HasKey("Credits") ? ObscuredPrefs.GetLong("Credits") : DefaultCredits;
             m_ActivePayLinesCount = 243;
             m_BetLineIndex = 0;
-            m_WinSum = ObscuredPrefs.HasKey("WinSum") ? (long)ObscuredPrefs.GetInt("WinSum") : 0;
+            m_WinSum = ObscuredPrefs.HasKey("WinSum") ? ObscuredPrefs.GetInt("WinSum") : 0;
             m_IsBonusGameActive = ObscuredPrefs.HasKey("IsBonusGameActive") ? ObscuredPrefs.GetBool("IsBonusGameActive") : false;
-            m_BonusIconType = ObscuredPrefs.HasKey("BonusIconType") ? ObscuredPrefs.GetInt("BonusIconType") : (int)-1;
+            m_BonusIconType = ObscuredPrefs.HasKey("BonusIconType") ? ObscuredPrefs.GetInt("BonusIconType") : -1;
             m_BonusSpinCount = ObscuredPrefs.HasKey("BonusSpinCount") ? ObscuredPrefs.GetInt("BonusSpinCount") : 0;
         }
         else
@@ -2046,7 +2044,7 @@ public class CSlotMachineSimba : CSlotMachineBase
             X = CellSize.x * 2.0f;
         }
 
-        Instance = Instantiate(DisableCellPrefab) as GameObject;
+        Instance = Instantiate(DisableCellPrefab);
         Instance.transform.SetParent(RootDisableCells);
         Instance.transform.localPosition = new Vector3(X, Y, 1.0f);
         Instance.transform.localScale = new Vector3(1.05f, 1.0f, 1.0f);

@@ -423,9 +423,9 @@ public class CSlotMachineWildNightHunter : CSlotMachineBase
 
         m_SpinedSymbolsCount = 0;
 
-        for (int ii = 0, iis = m_Reels.Length; ii < iis; ii++)
+        for (int ii = 0, reelCount = m_Reels.Length; ii < reelCount; ii++)
         {
-            int positionIndex = CheckType == ECheckPayLinesType.CPLT_FromLeftToRight ? ii : iis - 1 - ii;
+            int positionIndex = CheckType == ECheckPayLinesType.CPLT_FromLeftToRight ? ii : reelCount - 1 - ii;
 
             int randValue = UnityEngine.Random.Range(RandMin, RandMax);
             if (m_IsBonusGameActive)
@@ -1208,8 +1208,7 @@ public class CSlotMachineWildNightHunter : CSlotMachineBase
     //Возвращает позицию иконки слотов (в локальных координатах)
     public override Vector2 CoordToPos(Vector2 _Coord)
     {
-        Vector2 coord = new Vector2((_Coord.x - ReelsCount / 2) * CellSize.x, (_Coord.y - SymbolsCount / 2) * CellSize.y);
-        return coord;
+        return new Vector2((_Coord.x - ReelsCount / 2) * CellSize.x, (_Coord.y - SymbolsCount / 2) * CellSize.y);
     }
 
     //Возвращает смещение по оси Y (относительно центра иконки) для лейбла
@@ -1225,7 +1224,7 @@ public class CSlotMachineWildNightHunter : CSlotMachineBase
             value = -value - 1;
         }
 
-        return (float)value / 2f * step;
+        return value / 2f * step;
     }
 
     //Возвращает смещение по оси Y (относительно центра иконки) для лейбла
@@ -1241,7 +1240,7 @@ public class CSlotMachineWildNightHunter : CSlotMachineBase
             value = value * -1 - 1;
         }
 
-        return (float)value / 2f * step;
+        return value / 2f * step;
     }
 
     //Проверяет выигрышные комбинации на линиях выигрыша (некоторые линии могут быть выключены)
@@ -1368,12 +1367,12 @@ public class CSlotMachineWildNightHunter : CSlotMachineBase
 				wildMultiplier	= 1;
 			}
            
-			long winSum	= (long)prevSymbol.GetCost(onLineCount) * (long)GetBet() * wildMultiplier * multiplier;
+			long winSum	= (long)prevSymbol.GetCost(onLineCount) * GetBet() * wildMultiplier * multiplier;
 			long winSumWild	= 0;			
 
             if (onLineWildCount != 0)
 			{
-				winSumWild	= (long)onLineWilds[0].GetCost(onLineWildCount) * (long)GetBet() * multiplier;
+				winSumWild	= (long)onLineWilds[0].GetCost(onLineWildCount) * GetBet() * multiplier;
 			}
 			
 			
@@ -1415,11 +1414,11 @@ public class CSlotMachineWildNightHunter : CSlotMachineBase
 			else 
 			{
                 this.SetGreyscaleIconMode();
-                AudioClip clip = IconsWonShort[11];
+                AudioClip clip = IconsWonShort[(int)ESymbolTypeWildNightHunter.ST_WILD];
                 if (onLineWildCount > ShortWonEffectIconCount && onLineWildCount < ExtraWonEffectIconCount)
-                    clip = IconsWonMiddle[11];
+                    clip = IconsWonMiddle[(int)ESymbolTypeWildNightHunter.ST_WILD];
                 else if (onLineWildCount >= ExtraWonEffectIconCount)
-                    clip = IconsWonLong[11];
+                    clip = IconsWonLong[(int)ESymbolTypeWildNightHunter.ST_WILD];
 
                 foreach (CSymbolWildNightHunter icon in onLineWilds)
                 {
@@ -1435,7 +1434,7 @@ public class CSlotMachineWildNightHunter : CSlotMachineBase
         List<Vector2> scatterCells = new List<Vector2>();
         List<int> scatterIndexes = new List<int>();
         List<CSymbolWildNightHunter> scatterSymbols = new List<CSymbolWildNightHunter>();
-        int cc = 0;
+        int scatterCount = 0;
         for (int ii = 0; ii < ReelsCount; ii++)
         {
             for (int jj = 0; jj < SymbolsCount; jj++)
@@ -1448,19 +1447,19 @@ public class CSlotMachineWildNightHunter : CSlotMachineBase
 
                 scatterCells.Add(new Vector2(ii, jj));
                 scatterSymbols.Add(symbol);
-                scatterIndexes.Add(cc++);
+                scatterIndexes.Add(scatterCount++);
             }
         }
 
-        if (scatterSymbols.Count > 0 && (scatterSymbols[0]).GetMinSize() <= cc)
+        if (scatterSymbols.Count > 0 && (scatterSymbols[0]).GetMinSize() <= scatterCount)
         {
             this.SetGreyscaleIconMode();
             CPayLine scatterLine = CreateScatterLine(scatterCells);
 
-            long winSum = (long)scatterSymbols[0].GetCost(cc) * (long)GetBet() * m_ActivePayLinesCount * multiplier;
+            long winSum = (long)scatterSymbols[0].GetCost(scatterCount) * GetBet() * m_ActivePayLinesCount * multiplier;
 
-            AudioClip clip = cc >= 3 ? IconsWonScatterLong : IconsWonScatter;
-            if (cc >= 3)
+            AudioClip clip = scatterCount >= 3 ? IconsWonScatterLong : IconsWonScatter;
+            if (scatterCount >= 3)
             {
                 m_WonLines.Add(new CWonLineWildNightHunter(winSum, scatterLine, scatterIndexes,
                      scatterSymbols, ScatterEffectTime, EWonType.WT_SCATTER, m_Audio, clip));
@@ -1774,9 +1773,9 @@ public class CSlotMachineWildNightHunter : CSlotMachineBase
                 
         float newTime = 0f;
 
-        for (int ii = 0, iis = 4; ii < iis; ii++)
+        for (int ii = 0, flashCount = 4; ii < flashCount; ii++)
         {
-            newTime = PlayWaitingEffectTime / ((float)iis) * ((float)ii);
+            newTime = PlayWaitingEffectTime / flashCount * ii;
             bool IsTakeEnabled = ii % 2 == 0;
             StartCoroutine(DelayAction(newTime, delegate {
                                 
@@ -1846,16 +1845,16 @@ public class CSlotMachineWildNightHunter : CSlotMachineBase
         }
         else
         {
-            CCurrentTournamentData CTDN = UserManager.Instance.GetCurrentTournament();
+            CCurrentTournamentData currentTournament = UserManager.Instance.GetCurrentTournament();
             m_Credits = DefaultCredits;
             m_ActivePayLinesCount = UserManager.Instance.MaxLines;
             m_BetLineIndex = 0;
-            m_TournamentBet = CTDN.m_Bet;
-            m_WinSum = CTDN.m_WinSum;
-            m_IsBonusGameActive = CTDN.m_IsBonusGameActive;
-            m_BonusIconType = CTDN.m_BonusIconType;
-            m_BonusSpinCount = CTDN.m_BonusSpinCount;
-            m_TournamentGame.LoadPlayerStates(CTDN.m_ID, CTDN.m_Score, CTDN.m_SpinCount, CTDN.m_TimeLeft);
+            m_TournamentBet = currentTournament.m_Bet;
+            m_WinSum = currentTournament.m_WinSum;
+            m_IsBonusGameActive = currentTournament.m_IsBonusGameActive;
+            m_BonusIconType = currentTournament.m_BonusIconType;
+            m_BonusSpinCount = currentTournament.m_BonusSpinCount;
+            m_TournamentGame.LoadPlayerStates(currentTournament.m_ID, currentTournament.m_Score, currentTournament.m_SpinCount, currentTournament.m_TimeLeft);
         }
     }
 

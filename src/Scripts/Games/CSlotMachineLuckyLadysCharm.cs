@@ -318,7 +318,7 @@ public class CSlotMachineLuckyLadysCharm : CSlotMachineBase
 					OffsetIndex = m_Reels [ReelIndex].GetSpinOffsetWithoutScatter (OffsetIndex);
 			}
 			
-			m_SpinedSymbolsCount += m_Reels[ReelIndex].StartSpin(SpinTime, SpinSpeed, ReelDelayTime * (float)i, OffsetIndex);
+			m_SpinedSymbolsCount += m_Reels[ReelIndex].StartSpin(SpinTime, SpinSpeed, ReelDelayTime * i, OffsetIndex);
 			
 			m_SpinedReels[i] = 0;
 		}
@@ -1057,8 +1057,7 @@ public class CSlotMachineLuckyLadysCharm : CSlotMachineBase
 	
 	public override Vector2 CoordToPos(Vector2 _Coord)
 	{
-		Vector2 Pos = new Vector2((_Coord.x - ReelsCount / 2) * CellSize.x, (_Coord.y - SymbolsCount / 2) * CellSize.y);
-		return Pos;
+		return new Vector2((_Coord.x - ReelsCount / 2) * CellSize.x, (_Coord.y - SymbolsCount / 2) * CellSize.y);
 	}
 	
 	public override float GetLeftLabelPositionYOffset(int _SymbolIndex)
@@ -1547,7 +1546,7 @@ public class CSlotMachineLuckyLadysCharm : CSlotMachineBase
 	
 	void SetDarkColor()
 	{
-		if((int)m_CheatEffectType == (int)EEffectType.ET_Darkening)
+		if(m_CheatEffectType == EEffectType.ET_Darkening)
 		{
 			foreach(var item in m_Symbols)
 			{

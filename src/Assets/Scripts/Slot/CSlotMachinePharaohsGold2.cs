@@ -1190,9 +1190,7 @@ public class CSlotMachinePharaohsGold2 : CSlotMachineBase
     /// <returns></returns>
     public override Vector2 CoordToPos(Vector2 _Coord)
     {
-        Vector2 pos = new Vector2((_Coord.x - ReelsCount / 2) * CellSize.x, (_Coord.y - SymbolsCount / 2) * CellSize.y);
-
-        return pos;
+        return new Vector2((_Coord.x - ReelsCount / 2) * CellSize.x, (_Coord.y - SymbolsCount / 2) * CellSize.y);
     }
 
     /// <summary>
@@ -1331,8 +1329,8 @@ public class CSlotMachinePharaohsGold2 : CSlotMachineBase
                 }
             }
 
-            int symblCount1 = symbolIDs.Count;
-            int symblMinSize1 = firstSymbol.GetMinSize();
+            int symbolCount = symbolIDs.Count;
+            int symbolMinSize = firstSymbol.GetMinSize();
             int wildCount = wildSymbolIDs.Count;
             int wildMinSize = GetReelsCount();
             if (wildCount != 0)
@@ -1341,26 +1339,26 @@ public class CSlotMachinePharaohsGold2 : CSlotMachineBase
             }
 
             // Если количество типов иконок значение не находится в масиве выплат - Проверяем следующую Pay Line
-            if ((symblCount1 < symblMinSize1)&&(wildCount < wildMinSize))
+            if ((symbolCount < symbolMinSize)&&(wildCount < wildMinSize))
             {
                 continue;
             }
 
-            long wildMult1 = symbolIsWild ? 2 : 1;
+            long wildMultiplier = symbolIsWild ? 2 : 1;
             if (!symbolIsNoWild)
             {
-                wildMult1 = 1;
+                wildMultiplier = 1;
             }
-            long winSum1 = (long)firstSymbol.GetCost(symblCount1) * GetBet() * wildMult1 * win;
+            long winSum = (long)firstSymbol.GetCost(symbolCount) * GetBet() * wildMultiplier * win;
 
-            long sumw2 = 0;
+            long wildWinSum = 0;
             if (wildCount != 0)
             {
-                sumw2 = (long)wildSymbols[0].GetCost(wildCount) * GetBet() * win;
+                wildWinSum = (long)wildSymbols[0].GetCost(wildCount) * GetBet() * win;
             }
 
             // Если выйгрышная сумма Pay Line иконки не меньше Wild иконки - Подсчитываем кредит игрока и показываем эффект
-            if (winSum1 >= sumw2)
+            if (winSum >= wildWinSum)
             {
                 float showTime = WonEffectTime;
                 EWonType wonType = EWonType.WT_BASE;
@@ -1368,7 +1366,7 @@ public class CSlotMachinePharaohsGold2 : CSlotMachineBase
                 AudioClip clip = IconsWonScatter;
                 if (((int)symbolType) >= 0) clip = IconsWonShort[(int)symbolType]; // Short
 
-                if (symblCount1 > ShortWonEffectIconCount && symblCount1 < ExtraWonEffectIconCount)
+                if (symbolCount > ShortWonEffectIconCount && symbolCount < ExtraWonEffectIconCount)
                 {
                     showTime = WonEffectTime;
                     wonType = EWonType.WT_BASE;
@@ -1376,7 +1374,7 @@ public class CSlotMachinePharaohsGold2 : CSlotMachineBase
                     else clip = IconsWonScatter;
 
                 }
-                else if (symblCount1 >= ExtraWonEffectIconCount)
+                else if (symbolCount >= ExtraWonEffectIconCount)
                 {
                     showTime = ExtraWonEffectTime;
                     wonType = EWonType.WT_EXTRA;
@@ -1385,35 +1383,35 @@ public class CSlotMachinePharaohsGold2 : CSlotMachineBase
                 }
 
                 SetGreyscaleIconMode(); // Окрашивает иконки в черно-белый цвет
-                foreach (var symbol1 in symbols)
+                foreach (var symbol in symbols)
                 {
-                    symbol1.ShowWonEffect(wonType); // Проигрываем анимации
+                    symbol.ShowWonEffect(wonType); // Проигрываем анимации
                 }
-                m_WonLines.Add(new CWonLinePharaohsGold2(winSum1, m_PayLines[lineIndex], symbolIDs, symbols,
+                m_WonLines.Add(new CWonLinePharaohsGold2(winSum, m_PayLines[lineIndex], symbolIDs, symbols,
                     showTime, wonType, m_Audio, clip)); // Добавление выйгрышной линии
-                m_WinSum += winSum1; // Добавляем кредит в выйгрышную сумму
+                m_WinSum += winSum; // Добавляем кредит в выйгрышную сумму
             }
             else
             {
                 // Иначе - Если выйгрышная сумма Wild иконки выше - Подсчитываем кредит и показываем эффект
                 SetGreyscaleIconMode(); // Окрашивает иконки в черно-белый цвет
-                AudioClip clip = IconsWonShort[11];
+                AudioClip clip = IconsWonShort[(int)ESymbolTypePharaohsGold2.ST_WILD];
 	            if (wildSymbolIDs.Count > ShortWonEffectIconCount && wildSymbolIDs.Count < ExtraWonEffectIconCount)  
 	            {
-	                clip = IconsWonMiddle[11];
+	                clip = IconsWonMiddle[(int)ESymbolTypePharaohsGold2.ST_WILD];
 	            }
 	            else if (wildSymbolIDs.Count >= ExtraWonEffectIconCount)
 	            {
-	                clip = IconsWonLong[11];
+	                clip = IconsWonLong[(int)ESymbolTypePharaohsGold2.ST_WILD];
 	            }
                 foreach (var symbol in wildSymbols)
                 {
                     symbol.ShowWonEffect(EWonType.WT_BASE); // Проигрываем анимации
                 }
 
-                m_WonLines.Add(new CWonLinePharaohsGold2(sumw2, m_PayLines[lineIndex], wildSymbolIDs, wildSymbols,
+                m_WonLines.Add(new CWonLinePharaohsGold2(wildWinSum, m_PayLines[lineIndex], wildSymbolIDs, wildSymbols,
                     WonEffectTime, EWonType.WT_BASE, m_Audio, clip)); // Добавление выйгрышной линии
-                m_WinSum += sumw2; // Добавляем кредит в выйгрышную сумму
+                m_WinSum += wildWinSum; // Добавляем кредит в выйгрышную сумму
             }
         }
 

@@ -387,7 +387,7 @@ public class CSlotMachineBookOfRaDeluxe : CSlotMachineBase {
 
 	//Задаем иконку, при выпадении которой запускается бонусная игра.
 	public void SetBonusIconType(ESymbolTypeBookOfRaDeluxe _BonusType) {
-		m_BonusIconType = (ObscuredInt)(int)_BonusType;
+		m_BonusIconType = (int)_BonusType;
 	}
 
 	//Задаем иконку, при выпадении которой запускается бонусная игра.
@@ -969,11 +969,10 @@ public class CSlotMachineBookOfRaDeluxe : CSlotMachineBase {
 
 	//Рассчитываем позицию ячейки по координатам стола.
 	public override Vector2 CoordToPos(Vector2 _Coord) {
-		Vector2 test = new Vector2(
+		return new Vector2(
 			(_Coord.x - ReelsCount / 2) * CellSize.x,
 			(_Coord.y - SymbolsCount / 2) * CellSize.y
 		);
-		return test;
 	}
 
 	//Получаем смещение по высоте и выравнивание для левых надписей.
@@ -1303,8 +1302,8 @@ public class CSlotMachineBookOfRaDeluxe : CSlotMachineBase {
     private void SetDarkColor() {
         //Переводим все невыигравшие иконки в серый цвет.
         if (m_CheatEffectType == EEffectType.ET_Grayscale) {
-            foreach (var mass in m_Symbols) {
-                mass.SetDarkColor();
+            foreach (var symbol in m_Symbols) {
+                symbol.SetDarkColor();
             }
         }
 

@@ -1156,8 +1156,7 @@ public class CSlotMachineSlot13 : CSlotMachineBase
     #region Math
     public override Vector2 CoordToPos(Vector2 _Coord)
     {
-        Vector2 c = new Vector2((_Coord.x - CSlotMachineBase.ReelsCount / 2) * CellSize.x, (_Coord.y - CSlotMachineBase.SymbolsCount / 2) * CellSize.y);
-        return c;
+        return new Vector2((_Coord.x - CSlotMachineBase.ReelsCount / 2) * CellSize.x, (_Coord.y - CSlotMachineBase.SymbolsCount / 2) * CellSize.y);
     }
 
     public override float GetLeftLabelPositionYOffset(int _SymbolIndex)
@@ -1803,7 +1802,7 @@ public class CSlotMachineSlot13 : CSlotMachineBase
     }
     #endregion
 
-    #region Wavitigs
+    #region Waiting
     private void PlayWaitingTakeWon()
     {
         TakeButton.interactable = true;
@@ -2032,7 +2031,7 @@ public class CSlotMachineSlot13 : CSlotMachineBase
                         if (Symb.Type == ESymbolTypeSlot13.ST_WILD)
                         {
                             
-                            ObjInstance = Instantiate(m_Symbols[x, y].gameObject) as GameObject;
+                            ObjInstance = Instantiate(m_Symbols[x, y].gameObject);
                             ObjInstance.transform.SetParent(base.gameObject.transform);
                             ObjInstance.transform.position = m_Symbols[x, y].gameObject.transform.position;
                             ObjInstance.GetComponent<SpriteRenderer>().sortingOrder = 1;
@@ -2104,9 +2103,9 @@ public class CSlotMachineSlot13 : CSlotMachineBase
 
         bool Flag = false;
 
-        foreach (CSymbolSlot13WithPos ELEM in WildSymbolsRunAnim)
+        foreach (CSymbolSlot13WithPos Element in WildSymbolsRunAnim)
         {
-            if (ELEM.Symbol == WildSymbol)
+            if (Element.Symbol == WildSymbol)
             {
                 Flag = true;
             }
