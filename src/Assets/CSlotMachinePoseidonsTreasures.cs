@@ -614,7 +614,7 @@ public class CSlotMachinePoseidonsTreasures : CSlotMachineBase
                 for (Int32 j = _ReelIndex; j < ReelCount - 1; j++)
                 {
 
-                    m_Reels[j + 1].СontinueSpin(AdditionalTime, ScatterSpinSpeed);
+                    m_Reels[j + 1].ContinueSpin(AdditionalTime, ScatterSpinSpeed);
                     AdditionalTime += ScatterSpinTime / 2;
                 }
 

@@ -29,8 +29,7 @@ public class CheckBlockControllerScript : MonoBehaviour {
         StartCoroutine (LoadingBlockSettings (delegate(string json, bool IsSuccesfully) {
             if(IsSuccesfully)
             {
-                MoveTrafficDTO Value = new MoveTrafficDTO();
-                Value = JsonConvert.DeserializeObject<MoveTrafficDTO>(ClearResult(json));
+                MoveTrafficDTO Value = JsonConvert.DeserializeObject<MoveTrafficDTO>(ClearResult(json));
                 if(Value.is_banned == 1)
                 {
                     //blocked
@@ -49,8 +48,7 @@ public class CheckBlockControllerScript : MonoBehaviour {
                     StartCoroutine(ReStoreCreditsInNewApp(delegate(string jsonRest, bool IsSuccesfullyRest) {
                         if(IsSuccesfullyRest)
                         {
-                            RestoreTrafficDTO RValue = new RestoreTrafficDTO();
-                            RValue = JsonConvert.DeserializeObject<RestoreTrafficDTO>(ClearResult(jsonRest));
+                            RestoreTrafficDTO RValue = JsonConvert.DeserializeObject<RestoreTrafficDTO>(ClearResult(jsonRest));
                             long current_credits = ObscuredPrefs.GetLong("Credits", 1000L);
                             if(RValue.credits > current_credits)
                             {

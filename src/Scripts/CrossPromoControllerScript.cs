@@ -36,8 +36,7 @@ public class CrossPromoControllerScript : MonoBehaviour {
         StartCoroutine(GetCrossPromoDTO(delegate(string json, bool IsSuccesfully) {
             if(IsSuccesfully)
             {
-                CrossPromoDTO Value = new CrossPromoDTO();
-                Value = JsonConvert.DeserializeObject<CrossPromoDTO>(ClearResult(json));
+                CrossPromoDTO Value = JsonConvert.DeserializeObject<CrossPromoDTO>(ClearResult(json));
                 if(Value == null)
                 {
                     // no promo in the answer

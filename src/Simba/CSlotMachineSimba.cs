@@ -670,7 +670,7 @@ public class CSlotMachineSimba : CSlotMachineBase
                 float spinTime = ScatterSpinTime;
                 for (int i = _ReelIndex; i < (reelsCount - 1); ++i)
                 {
-                    m_Reels[i + 1].СontinueSpin(spinTime, ScatterSpinSpeed);
+                    m_Reels[i + 1].ContinueSpin(spinTime, ScatterSpinSpeed);
                     spinTime += ScatterSpinTime / 2.0f;
                 }
                 m_CanContinueSpin = false;

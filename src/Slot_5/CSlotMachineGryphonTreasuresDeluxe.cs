@@ -462,7 +462,7 @@ public class CSlotMachineGryphonTreasuresDeluxe : CSlotMachineBase
 					float timeOffset = ScatterSpinTime;
 					for (int i = _ReelIndex; i < reelsCnt - 1; i++)
 					{
-						m_Reels [i + 1].СontinueSpin (timeOffset, ScatterSpinSpeed);
+						m_Reels [i + 1].ContinueSpin (timeOffset, ScatterSpinSpeed);
 						timeOffset += ScatterSpinTime / 2.0f;
 					}
 

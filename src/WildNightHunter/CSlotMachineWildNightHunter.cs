@@ -697,7 +697,7 @@ public class CSlotMachineWildNightHunter : CSlotMachineBase
                 float reelSpinTime = ScatterSpinTime;
                 for (int ii = _ReelIndex; ii < reelCount - 1; ii++)
                 {
-                    m_Reels[ii + 1].СontinueSpin(reelSpinTime, ScatterSpinSpeed);
+                    m_Reels[ii + 1].ContinueSpin(reelSpinTime, ScatterSpinSpeed);
                     reelSpinTime += ScatterSpinTime / 2;
                 }
 

@@ -523,7 +523,7 @@ public void OnSymbolFinished(int _ReelIndex, int _SymbolIndex, CSymbolWildAfrica
 
                     for (int ReelIndex = _ReelIndex; ReelIndex < ReelCount - 1; ReelIndex++)
                     {
-                        m_Reels[ReelIndex + 1].СontinueSpin(SpinTime, ScatterSpinSpeed);
+                        m_Reels[ReelIndex + 1].ContinueSpin(SpinTime, ScatterSpinSpeed);
                         SpinTime += ScatterSpinTime / 2f;
                     }
 

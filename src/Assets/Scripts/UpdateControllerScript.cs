@@ -28,17 +28,17 @@ public class UpdateControllerScript : MonoBehaviour
 			return;
 		}	
 			
-		Version CurrentVesion = new Version ();
+		Version CurrentVesion;
 		if (!TryParseVersion (Application.version, out CurrentVesion)) {
 			CurrentVesion = new Version ();
 		}
 
-		Version RecommendedMinVersion = new Version ();
+		Version RecommendedMinVersion;
 		if (!TryParseVersion (UserManager.Instance.RecommendedMinVersion, out RecommendedMinVersion)) {
 			RecommendedMinVersion = new Version ();
 		}
 
-		Version RequiredMinVersion = new Version ();
+		Version RequiredMinVersion;
 		if (!TryParseVersion (UserManager.Instance.RequiredMinVersion, out RequiredMinVersion)) {
 			RequiredMinVersion = new Version ();
 		}

@@ -398,7 +398,7 @@ public class UserManager : MonoBehaviour
 		} else if (Value >= 1000000) {
 			return (Value / 1000).ToString ("#,#") + "K";
 		} else if (Value >= 1000) {
-			return (Value / 1).ToString ("#,#");
+			return Value.ToString ("#,#");
 		}
 		return Value.ToString ("#,#");
 	}

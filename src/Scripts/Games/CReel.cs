@@ -66,7 +66,7 @@ public class CReel<TSymbol, TType> : MonoBehaviour where TSymbol : CSymbol<TType
 			m_SpinTimeLeft = 0.0f;
 	}
 
-	public void СontinueSpin (float _Time, float _Speed)
+	public void ContinueSpin (float _Time, float _Speed)
 	{
 		if (!m_IsSpinning)
 			return;

@@ -548,7 +548,7 @@ public class CSlotMachineLuckyLadysCharm : CSlotMachineBase
 				float DelayTime = ScatterSpinTime;
 				for(int i = _ReelIndex; i < ReelCount - 1; ++i)
 				{
-					m_Reels[i + 1].СontinueSpin(DelayTime, ScatterSpinSpeed);
+					m_Reels[i + 1].ContinueSpin(DelayTime, ScatterSpinSpeed);
 					DelayTime += ScatterSpinTime / 2.0f;
 				}
 				m_CanContinueSpin = false;

@@ -615,7 +615,7 @@ public class CSlotMachinePharaohsGold2 : CSlotMachineBase
                     float spinTime = ScatterSpinTime;
                     for (int i = _ReelIndex; i < reelsCount - 1; i++)
                     {
-                        m_Reels[i + 1].СontinueSpin(spinTime, ScatterSpinSpeed); // Продолжаем вращение следующих барабанов
+                        m_Reels[i + 1].ContinueSpin(spinTime, ScatterSpinSpeed); // Продолжаем вращение следующих барабанов
                         spinTime += ScatterSpinTime / 2;
                     }
                     m_CanContinueSpin = false;

@@ -529,7 +529,7 @@ public class CSlotMachineBookOfRaDeluxe : CSlotMachineBase {
 
 					float spinTime = ScatterSpinTime;
 					for (int i = _ReelIndex; i < reelsCount - 1; ++i) {
-						m_Reels[i + 1].СontinueSpin(spinTime, ScatterSpinSpeed);
+						m_Reels[i + 1].ContinueSpin(spinTime, ScatterSpinSpeed);
 						spinTime += ScatterSpinTime / 2;
 					}
 					m_CanContinueSpin = false;

@@ -610,7 +610,7 @@ public class CSlotMachineSlot13 : CSlotMachineBase
                 float temp_ScatterSpinTime = ScatterSpinTime;
                 for (int ReelIndex = _ReelIndex; ReelIndex < ReelCount - 1; ReelIndex++)
                 {
-                    m_Reels[ReelIndex + 1].СontinueSpin(temp_ScatterSpinTime, ScatterSpinSpeed);
+                    m_Reels[ReelIndex + 1].ContinueSpin(temp_ScatterSpinTime, ScatterSpinSpeed);
                     temp_ScatterSpinTime += (ScatterSpinTime / 2);
                 }
                                   

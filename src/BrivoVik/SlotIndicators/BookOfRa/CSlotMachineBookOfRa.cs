@@ -514,7 +514,7 @@ public class CSlotMachineBookOfRa : CSlotMachineBase
 				float OffsetTime		= ScatterSpinTime;
 				for(int i = _ReelIndex; i < ReelCount - 1; i++)
 				{
-					m_Reels[i + 1].СontinueSpin(OffsetTime, ScatterSpinSpeed);
+					m_Reels[i + 1].ContinueSpin(OffsetTime, ScatterSpinSpeed);
 					OffsetTime								+= ScatterSpinTime / 2;
 				}
 				m_CanContinueSpin						= false;

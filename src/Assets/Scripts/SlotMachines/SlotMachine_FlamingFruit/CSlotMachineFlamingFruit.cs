@@ -462,7 +462,7 @@ public class CSlotMachineFlamingFruit : CSlotMachineBase
                 float spinTime = ScatterSpinTime;
                 for (int i = _ReelIndex; i < reelCount - 1; ++i)
                 {
-                    m_Reels[i + 1].СontinueSpin(spinTime, ScatterSpinSpeed);
+                    m_Reels[i + 1].ContinueSpin(spinTime, ScatterSpinSpeed);
                     spinTime += ScatterSpinTime / 2.0f;
                 }
 

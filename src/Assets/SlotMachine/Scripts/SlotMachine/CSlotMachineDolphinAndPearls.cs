@@ -505,7 +505,7 @@ public class CSlotMachineDolphinAndPearls : CSlotMachineBase
 					float deltaTime = ScatterSpinTime;
 					for (int i = _ReelIndex; i < ReelsCount - 1; i++)
 					{
-						m_Reels[i + 1].СontinueSpin(deltaTime, ScatterSpinSpeed);
+						m_Reels[i + 1].ContinueSpin(deltaTime, ScatterSpinSpeed);
 						deltaTime += ScatterSpinTime / 2;
 					}
 

@@ -470,7 +470,7 @@ public class CSlotMachineDolphinAndPearlsDeluxe : CSlotMachineBase
 
 					float spinSpeedDelay = ScatterSpinTime;
 					for (int i = _ReelIndex; i < reelCount - 1; i++) {
-						m_Reels [i + 1].СontinueSpin (spinSpeedDelay, ScatterSpinSpeed);
+						m_Reels [i + 1].ContinueSpin (spinSpeedDelay, ScatterSpinSpeed);
 						spinSpeedDelay += ScatterSpinTime / 2;
 					}
 					
