@@ -142,13 +142,13 @@ public class CSlotMachineBookOfRa : CSlotMachineBase
 	[HideInInspector]
 	public AudioSource								m_ButtonsAudio;
 
-	private ObscuredLong							m_Credits			= new ObscuredLong((long)0);
+	private ObscuredLong							m_Credits			= new ObscuredLong(0);
 	private ObscuredInt								m_BetLineIndex		= new ObscuredInt(0);
 	private ObscuredInt								m_ActivePayLinesCount	= new ObscuredInt(0);
-	private ObscuredLong							m_WinSum			= new ObscuredLong((long)0);
+	private ObscuredLong							m_WinSum			= new ObscuredLong(0);
 	private ObscuredBool							m_IsBonusGameActive	= new ObscuredBool(false);
 	private ObscuredInt								m_BonusIconType		= new ObscuredInt((int)ESymbolTypeBookOfRa.ST_INVALID);
-	private ObscuredInt								m_BonusSpinCount	= new ObscuredInt((int)0);
+	private ObscuredInt								m_BonusSpinCount	= new ObscuredInt(0);
 
 	public CTournamentGame							m_TournamentGame;
 	public ObscuredBool								m_IsTournamentActive	= new ObscuredBool(false);
@@ -218,11 +218,11 @@ public class CSlotMachineBookOfRa : CSlotMachineBase
         {
 			m_Credits					+= m_WinSum;
 			AddTournamentsScore(m_WinSum);
-			m_WinSum						= (ObscuredLong)(long)0;
+			m_WinSum						= 0;
         }
 
-		WinText.text									= UserManager.Instance.FormatCredits((long)m_WinSum);
-		CreditsText.text								= UserManager.Instance.FormatCredits((long)m_Credits);
+		WinText.text									= UserManager.Instance.FormatCredits(m_WinSum);
+		CreditsText.text								= UserManager.Instance.FormatCredits(m_Credits);
 		BetText.text									= UserManager.Instance.FormatBet(GetBet() * m_ActivePayLinesCount);
 		BetLineText.text								= UserManager.Instance.FormatBet(GetBet());
 		UpdateBetLineControls();
@@ -285,7 +285,7 @@ public class CSlotMachineBookOfRa : CSlotMachineBase
 		else
         {
 			m_Credits										-= GetBet() * m_ActivePayLinesCount;
-			CreditsText.text									= UserManager.Instance.FormatCredits((long)m_Credits);
+			CreditsText.text									= UserManager.Instance.FormatCredits(m_Credits);
 			m_WasBonusGamePlaing							= false;
         }
 
@@ -308,7 +308,7 @@ public class CSlotMachineBookOfRa : CSlotMachineBase
 			{
 				SpinOffset					= m_Reels[Index].GetSpinOffsetWithoutScatter(SpinOffset);
 			}
-			m_SpinedSymbolsCount			+= m_Reels[Index].StartSpin(SpinTime, SpinSpeed, ReelDelayTime * (float)i, SpinOffset);
+			m_SpinedSymbolsCount			+= m_Reels[Index].StartSpin(SpinTime, SpinSpeed, ReelDelayTime * i, SpinOffset);
 			m_SpinedReels[i]				= 0;
 		}
 
@@ -363,7 +363,7 @@ public class CSlotMachineBookOfRa : CSlotMachineBase
 
 	public void SetBonusIconType(ESymbolTypeBookOfRa _BonusType)
 	{
-		m_BonusIconType									= (ObscuredInt)(int)_BonusType;
+		m_BonusIconType									= (int)_BonusType;
 	}
 	public ESymbolTypeBookOfRa GetBonusIconType()
 	{
@@ -428,9 +428,9 @@ public class CSlotMachineBookOfRa : CSlotMachineBase
 	{
 		foreach(CReelBookOfRa Reel in ReelList)
 		{
-			foreach(CSymbolBookOfRa SM in Reel.m_Symbols)
+			foreach(CSymbolBookOfRa Symbol in Reel.m_Symbols)
 			{
-				SM.gameObject.SetActive(IsVisible);
+				Symbol.gameObject.SetActive(IsVisible);
 			}
 		}
 	}
@@ -500,14 +500,14 @@ public class CSlotMachineBookOfRa : CSlotMachineBase
 				}
 			}
 			
-			bool CanPlayBonusSlack	= HasScatter && !(m_ScatterCount + ReelCount - _ReelIndex - 1 < 3);
-			AudioClip SlackSound				= (CanPlayBonusSlack) ? Scatters[m_ScatterCount - 1] : ReelStop;
-			m_Audio.PlayOneShot(SlackSound);
+			bool IsScatterSound	= HasScatter && !(m_ScatterCount + ReelCount - _ReelIndex - 1 < 3);
+			AudioClip StopSound				= (IsScatterSound) ? Scatters[m_ScatterCount - 1] : ReelStop;
+			m_Audio.PlayOneShot(StopSound);
 
 			// спин продолжения бонуса
 			if(m_CanContinueSpin && m_ScatterCount >= 2 && _ReelIndex < ReelCount - 1)
 			{
-				StartCoroutine(DelayAction(SlackSound.length, () => {
+				StartCoroutine(DelayAction(StopSound.length, () => {
 					m_Audio.Stop();
 					m_Audio.PlayOneShot(ReelSpinBonus);
 				}));
@@ -584,8 +584,8 @@ public class CSlotMachineBookOfRa : CSlotMachineBase
 			TakeButton.interactable						= false;
 			RiskButton.gameObject.SetActive(false);
 			CloseRiskButton.gameObject.SetActive(true);
-			m_WinSum									= (ObscuredLong)(long)0;
-			WinText.text								= UserManager.Instance.FormatCredits((long)m_WinSum);
+			m_WinSum									= 0;
+			WinText.text								= UserManager.Instance.FormatCredits(m_WinSum);
 			SetTournamentsWin(m_WinSum);
 			SavePlayerStates();
 			m_Audio.PlayOneShot(RiskLost);
@@ -601,7 +601,7 @@ public class CSlotMachineBookOfRa : CSlotMachineBase
 				return;
 			}
 			m_WinSum									= m_WinSum * 2;
-			WinText.text								= UserManager.Instance.FormatCredits((long)m_WinSum);
+			WinText.text								= UserManager.Instance.FormatCredits(m_WinSum);
 			SetTournamentsWin(m_WinSum);
 			SavePlayerStates();
 
@@ -782,10 +782,10 @@ public class CSlotMachineBookOfRa : CSlotMachineBase
 		if(m_WinSum > 0 && m_Credits > 0)
 		{
 			m_Audio.PlayOneShot(TakeWon);
-			CreditsText.text							= UserManager.Instance.FormatCredits((long)m_Credits);
+			CreditsText.text							= UserManager.Instance.FormatCredits(m_Credits);
 			AddTournamentsScore(m_WinSum);
-			m_WinSum									= (ObscuredLong)(long)0;
-			WinText.text								= UserManager.Instance.FormatCredits((long)m_WinSum);
+			m_WinSum									= 0;
+			WinText.text								= UserManager.Instance.FormatCredits(m_WinSum);
 			SetTournamentsWin(m_WinSum);
 			SavePlayerStates();
 		}
@@ -802,12 +802,12 @@ public class CSlotMachineBookOfRa : CSlotMachineBase
 
 		bool IsCreditEnough							= false;
 		// текущий баланс игрока
-		long TotalCostLongCredits					= m_Credits + m_WinSum;
+		long TotalCredits					= m_Credits + m_WinSum;
 		// вычисляем доступное количество линий
 		for(int i = m_BetLineIndex; i >= 0; i--)
 		{
 			// стоимость ставки от i-линии
-			if(GetBetByIndex(i) * m_ActivePayLinesCount <= TotalCostLongCredits)
+			if(GetBetByIndex(i) * m_ActivePayLinesCount <= TotalCredits)
 			{
 				m_BetLineIndex							= i;
 				break;
@@ -815,7 +815,7 @@ public class CSlotMachineBookOfRa : CSlotMachineBase
 		}
 		for(int i = m_ActivePayLinesCount; i >= 1; i--)
 		{
-			if(GetBet() * i <= TotalCostLongCredits)
+			if(GetBet() * i <= TotalCredits)
 			{
 				m_ActivePayLinesCount					= i;
 				IsCreditEnough							= true;
@@ -828,7 +828,7 @@ public class CSlotMachineBookOfRa : CSlotMachineBase
 		if(!IsCreditEnough)
 		{
 			m_Credits									= 1000;
-			CreditsText.text							= UserManager.Instance.FormatCredits((long)m_Credits);
+			CreditsText.text							= UserManager.Instance.FormatCredits(m_Credits);
 			if(m_AdsSystem != null)
 			{
 				m_AdsSystem.ShowVideo();
@@ -928,15 +928,15 @@ public class CSlotMachineBookOfRa : CSlotMachineBase
 		LinesText.text							= m_ActivePayLinesCount.ToString();
 		BetLineText.text						= UserManager.Instance.FormatBet(GetBet());
 
-		bool CanShowLineTaster					= (m_ActivePayLinesCount < m_PayLines.Length) && (GetBet() * (m_ActivePayLinesCount + 1) <= m_Credits);
-		bool CanShowBetLineTaster				= (m_BetLineIndex < BetLineConfig.Length - 1) && (GetBetByIndex(m_BetLineIndex + 1) * m_ActivePayLinesCount <= m_Credits);
+		bool CanIncLines					= (m_ActivePayLinesCount < m_PayLines.Length) && (GetBet() * (m_ActivePayLinesCount + 1) <= m_Credits);
+		bool CanIncBetLine				= (m_BetLineIndex < BetLineConfig.Length - 1) && (GetBetByIndex(m_BetLineIndex + 1) * m_ActivePayLinesCount <= m_Credits);
 
-		bool CanShowTaster						= !m_IsAutoSpin && !m_IsBonusGameActive && !m_IsWonEffectEnabled && !m_IsRiskGameActive && m_SpinedSymbolsCount <= 0 && m_WinSum == 0;
+		bool IsButtonsBetLinesEnabled						= !m_IsAutoSpin && !m_IsBonusGameActive && !m_IsWonEffectEnabled && !m_IsRiskGameActive && m_SpinedSymbolsCount <= 0 && m_WinSum == 0;
 
-		IncLinesButton.interactable				= CanShowTaster && CanShowLineTaster;
-		IncBetLineButton.interactable			= CanShowTaster && CanShowBetLineTaster;
-		DecLinesButton.interactable				= CanShowTaster && (m_ActivePayLinesCount > 1);
-		DecBetLineButton.interactable			= CanShowTaster && (m_BetLineIndex > 0);
+		IncLinesButton.interactable				= IsButtonsBetLinesEnabled && CanIncLines;
+		IncBetLineButton.interactable			= IsButtonsBetLinesEnabled && CanIncBetLine;
+		DecLinesButton.interactable				= IsButtonsBetLinesEnabled && (m_ActivePayLinesCount > 1);
+		DecBetLineButton.interactable			= IsButtonsBetLinesEnabled && (m_BetLineIndex > 0);
 
 		for(int i = m_ActivePayLinesCount; i < m_PayLines.Length; i++)
 		{
@@ -980,36 +980,34 @@ public class CSlotMachineBookOfRa : CSlotMachineBase
 
 	public override Vector2 CoordToPos(Vector2 _Coord)
 	{
-		Vector2 WorldPos							= new Vector2(
-			(_Coord.x - (float)(CSlotMachineBase.ReelsCount / 2)) * CellSize.x,
-			(_Coord.y - (float)(CSlotMachineBase.SymbolsCount / 2)) * CellSize.y
+		return new Vector2(
+			(_Coord.x - CSlotMachineBase.ReelsCount / 2) * CellSize.x,
+			(_Coord.y - CSlotMachineBase.SymbolsCount / 2) * CellSize.y
 		);
-
-		return WorldPos;
 	}
 	public override float GetLeftLabelPositionYOffset(int _SymbolIndex)
 	{
-		float SymbolLabelOffset						= CellSize.y / (float)(LabelOnSymbol);
-		int HorisontalOffset						= m_LeftLabelPositionYOffsets[_SymbolIndex];
+		float SymbolLabelOffset						= CellSize.y / LabelOnSymbol;
+		int VerticalOffset						= m_LeftLabelPositionYOffsets[_SymbolIndex];
 		m_LeftLabelPositionYOffsets[_SymbolIndex]	+= 1;
 		// Если число не делится нацело, то инвертируем последовательность: -1, 0, 1, -2, 2, -3, 3, ...
-		if(HorisontalOffset % 2 != 0)
+		if(VerticalOffset % 2 != 0)
 		{
-			HorisontalOffset							= (-HorisontalOffset - 1);
+			VerticalOffset							= (-VerticalOffset - 1);
 		}
-		return (float)(HorisontalOffset / 2) * SymbolLabelOffset;
+		return (VerticalOffset / 2) * SymbolLabelOffset;
 	}
 	public override float GetRightLabelPositionYOffset(int _SymbolIndex)
 	{
-		float SymbolLabelOffset						= CellSize.y / (float)(LabelOnSymbol);
-		int HorisontalOffset						= m_RightLabelPositionYOffsets[_SymbolIndex];
+		float SymbolLabelOffset						= CellSize.y / LabelOnSymbol;
+		int VerticalOffset						= m_RightLabelPositionYOffsets[_SymbolIndex];
 		m_RightLabelPositionYOffsets[_SymbolIndex]	+= 1;
 		// Если число не делится нацело, то инвертируем последовательность: -1, 0, 1, -2, 2, -3, 3, ...
-		if(HorisontalOffset % 2 != 0)
+		if(VerticalOffset % 2 != 0)
 		{
-			HorisontalOffset							= (HorisontalOffset * -1 - 1);
+			VerticalOffset							= (VerticalOffset * -1 - 1);
 		}
-		return (float)(HorisontalOffset / 2) * SymbolLabelOffset;
+		return (VerticalOffset / 2) * SymbolLabelOffset;
 	}
 
 	private void CheckPayLines()
@@ -1090,14 +1088,14 @@ public class CSlotMachineBookOfRa : CSlotMachineBase
 				continue;
 			}
 
-			long IntegerWon							= (long)PrevSymbol.GetCost(IntSymbolsFromStartCount) * GetBet();
+			long LineWon							= (long)PrevSymbol.GetCost(IntSymbolsFromStartCount) * GetBet();
 			long ScatterWon							= 0;
 			if(ScatterSymbolsFromStart != 0)
 			{
 				ScatterWon								= (long)ScatterIconsFromStart[0].GetCost(ScatterSymbolsFromStart) * GetBet();
 			}
 
-			if(IntegerWon > ScatterWon)
+			if(LineWon > ScatterWon)
 			{
 				float EffectTime						= WonEffectTime;
 				EWonType WonType						= EWonType.WT_BASE;
@@ -1114,9 +1112,9 @@ public class CSlotMachineBookOfRa : CSlotMachineBase
 				{
 					Icon.ShowWonEffect(WonType);
 				}
-				m_WonLines.Add(new CWonLineBookOfRa(IntegerWon, m_PayLines[i], CommonSymbolsFromStart, CommonIconsFromStart, EffectTime, WonType, m_Audio, WonSound));
+				m_WonLines.Add(new CWonLineBookOfRa(LineWon, m_PayLines[i], CommonSymbolsFromStart, CommonIconsFromStart, EffectTime, WonType, m_Audio, WonSound));
 
-				m_WinSum								+= IntegerWon;
+				m_WinSum								+= LineWon;
 			}
 			else
 			{
@@ -1164,7 +1162,7 @@ public class CSlotMachineBookOfRa : CSlotMachineBase
 			RiskButton.interactable						= false;
 		}
 
-		WinText.text				= UserManager.Instance.FormatCredits((long)m_WinSum);
+		WinText.text				= UserManager.Instance.FormatCredits(m_WinSum);
 		SetTournamentsWin(m_WinSum);
 		SavePlayerStates();
 
@@ -1519,7 +1517,7 @@ public class CSlotMachineBookOfRa : CSlotMachineBase
 			StartCoroutine(DelayAction(Offset, () => {
 				Line.ShowWonEffect(false);
 				m_WinSum										+= BonusIconSum;
-				WinText.text							= UserManager.Instance.FormatCredits((long)m_WinSum);
+				WinText.text							= UserManager.Instance.FormatCredits(m_WinSum);
 				SetTournamentsWin(m_WinSum);
 				m_BonusGame.SetWinText(m_WinSum);
 			}));
@@ -1569,7 +1567,7 @@ public class CSlotMachineBookOfRa : CSlotMachineBase
 		int Count					= 4;
 		for(int i = 0; i < Count; i++)
 		{
-			TimeOut						= PlayWaitingEffectTime / (float)(Count) * (float)i;
+			TimeOut						= PlayWaitingEffectTime / Count * i;
 			bool IsTakeEnabled			= ((i % 2) == 0);
 			StartCoroutine(DelayAction(TimeOut, () =>
 			{
@@ -1605,7 +1603,7 @@ public class CSlotMachineBookOfRa : CSlotMachineBase
 	{
 		if(!m_IsTournamentActive)
 		{
-			ObscuredPrefs.SetBool("IsBonusGameActive", (bool)m_IsBonusGameActive);
+			ObscuredPrefs.SetBool("IsBonusGameActive", m_IsBonusGameActive);
 			ObscuredPrefs.SetInt("BonusIconType",  (int)m_BonusIconType);
 			ObscuredPrefs.SetInt("BonusSpinCount", (int)m_BonusSpinCount);
 			ObscuredPrefs.Save();
@@ -1730,9 +1728,9 @@ public class CSlotMachineBookOfRa : CSlotMachineBase
 	{
 		foreach(CReelBookOfRa Reel in m_Reels_Bonus)
 		{
-			foreach(CSymbolBookOfRa S in Reel.m_Symbols)
+			foreach(CSymbolBookOfRa Symbol in Reel.m_Symbols)
 			{
-				S.SetSymbolInIcon();
+				Symbol.SetSymbolInIcon();
 			}
 		}
 	}

@@ -271,7 +271,7 @@ public class CSlotMachineDolphinAndPearlsDeluxe : CSlotMachineBase
 		m_SpinedSymbolsCount = 0;
 		int reelCount = m_Reels.Length;
 		for (int i = 0; i < reelCount; i++) {
-			int index = (int)CheckType == (int)ECheckPayLinesType.CPLT_FromLeftToRight ? i : reelCount - 1 - i;
+			int index = CheckType == ECheckPayLinesType.CPLT_FromLeftToRight ? i : reelCount - 1 - i;
 			int spinOffset = UnityEngine.Random.Range (RandMin, RandMax);
 			if (m_IsBonusGameActive && UnityEngine.Random.Range (0, 100) >= ChanceGetScatterInBonusGame)
 				spinOffset = m_Reels [index].GetSpinOffsetWithoutScatter (spinOffset);
@@ -887,8 +887,7 @@ public class CSlotMachineDolphinAndPearlsDeluxe : CSlotMachineBase
 
 	public override Vector2 CoordToPos (Vector2 _Coord)
 	{
-		Vector2 pos = new Vector2 ((_Coord.x - CSlotMachineBase.ReelsCount / 2) * CellSize.x, (_Coord.y - CSlotMachineBase.SymbolsCount / 2) * CellSize.y);
-		return pos;
+		return new Vector2 ((_Coord.x - CSlotMachineBase.ReelsCount / 2) * CellSize.x, (_Coord.y - CSlotMachineBase.SymbolsCount / 2) * CellSize.y);
 	}
 
 	public override float GetLeftLabelPositionYOffset (int _SymbolIndex)
@@ -925,19 +924,19 @@ public class CSlotMachineDolphinAndPearlsDeluxe : CSlotMachineBase
 		m_WonLines.Clear ();
 
 		// For Common Lines
-		for (int z = 0; z < m_ActivePayLinesCount; z++) {
+		for (int lineIndex = 0; lineIndex < m_ActivePayLinesCount; lineIndex++) {
 			List<int> wonIndices = new List<int> ();
 			List<CSymbolDolphinAndPearlsDeluxe> wonSymbols = new List<CSymbolDolphinAndPearlsDeluxe> ();
 
 			List<int> wonIndicesWild = new List<int> ();
 			List<CSymbolDolphinAndPearlsDeluxe> wonSymbolsWild = new List<CSymbolDolphinAndPearlsDeluxe> ();
-			Vector2[] cells = PayLinesConfig.GetLineCells (z);
+			Vector2[] cells = PayLinesConfig.GetLineCells (lineIndex);
 			int startIndex = CheckType == ECheckPayLinesType.CPLT_FromLeftToRight ? 0 : cells.Length - 1;
 			bool wildExist = false;
 			CSymbolDolphinAndPearlsDeluxe curSymbol = m_Symbols [(int)cells [startIndex].x, (int)cells [startIndex].y];
 			ESymbolTypeDolphinAndPearlsDeluxe curType = curSymbol.GetSymbolType ();
 			ESymbolTypeDolphinAndPearlsDeluxe type = (curType == ESymbolTypeDolphinAndPearlsDeluxe.ST_WILD) ?
-                                                     (ESymbolTypeDolphinAndPearlsDeluxe)(-1) : curType;
+                                                     ESymbolTypeDolphinAndPearlsDeluxe.ST_INVALID : curType;
 		
 			bool isExistTypeSymbol = false;
 			wonIndices.Add (startIndex);
@@ -1056,7 +1055,7 @@ public class CSlotMachineDolphinAndPearlsDeluxe : CSlotMachineBase
 					cur.ShowWonEffect (wonType);
 				}
 
-				m_WonLines.Add (new CWonLineDolphinAndPearlsDeluxe (winAmount, m_PayLines [z], wonIndices, wonSymbols, showTime, wonType, m_Audio, clip));
+				m_WonLines.Add (new CWonLineDolphinAndPearlsDeluxe (winAmount, m_PayLines [lineIndex], wonIndices, wonSymbols, showTime, wonType, m_Audio, clip));
 				m_WinSum += winAmount;
 			} else {
 				SetGreyscaleIconMode ();
@@ -1070,7 +1069,7 @@ public class CSlotMachineDolphinAndPearlsDeluxe : CSlotMachineBase
 				foreach (CSymbolDolphinAndPearlsDeluxe cur in wonSymbolsWild)
 					cur.ShowWonEffect (EWonType.WT_BASE);
 
-				m_WonLines.Add (new CWonLineDolphinAndPearlsDeluxe (wildWinAmount, m_PayLines [z], wonIndicesWild, wonSymbolsWild, WonEffectTime, EWonType.WT_BASE, m_Audio, clip));
+				m_WonLines.Add (new CWonLineDolphinAndPearlsDeluxe (wildWinAmount, m_PayLines [lineIndex], wonIndicesWild, wonSymbolsWild, WonEffectTime, EWonType.WT_BASE, m_Audio, clip));
 				m_WinSum += wildWinAmount;
 			}
 		}
@@ -1079,26 +1078,26 @@ public class CSlotMachineDolphinAndPearlsDeluxe : CSlotMachineBase
 		List<Vector2> scatterCells = new List<Vector2> ();
 		List<CSymbolDolphinAndPearlsDeluxe> scatterSymbols = new List<CSymbolDolphinAndPearlsDeluxe> ();
 		List<int> scatterIndices = new List<int> ();
-		int index2 = 0;
+		int scatterCount = 0;
 		for (int x = 0; x < CSlotMachineBase.ReelsCount; x++) {
 			for (int y = 0; y < CSlotMachineBase.SymbolsCount; y++) {
 				CSymbolDolphinAndPearlsDeluxe symbol = m_Symbols [x, y];
 				if (symbol.GetSymbolType () == ESymbolTypeDolphinAndPearlsDeluxe.ST_SCATTER) {
 					scatterCells.Add (new Vector2 (x, y));
 					scatterSymbols.Add (symbol);
-					scatterIndices.Add (index2++);
+					scatterIndices.Add (scatterCount++);
 				}
 			}
 		}
 
 		if (scatterSymbols.Count > 0 && 
-	        scatterSymbols [0].GetMinSize () <= index2) {
+	        scatterSymbols [0].GetMinSize () <= scatterCount) {
 			SetGreyscaleIconMode ();
 			CPayLine scatterLine = CreateScatterLine (scatterCells);
-			long winAmount = (long)scatterSymbols [0].GetCost (index2) * GetBet () * m_ActivePayLinesCount * multiplier;
-			AudioClip clip = index2 >= 3 ? IconsWonScatterLong : IconsWonScatter;
+			long winAmount = (long)scatterSymbols [0].GetCost (scatterCount) * GetBet () * m_ActivePayLinesCount * multiplier;
+			AudioClip clip = scatterCount >= 3 ? IconsWonScatterLong : IconsWonScatter;
 
-			if (index2 >= 3) {
+			if (scatterCount >= 3) {
 				m_WonLines.Add (new CWonLineDolphinAndPearlsDeluxe (winAmount, scatterLine, scatterIndices, scatterSymbols, 
 				                                                ScatterEffectTime, EWonType.WT_SCATTER, m_Audio, clip));
 				//Необходимо, чтобы игрок дождался появления строки выигрыша и только после этого имел возможность нажать кнопки

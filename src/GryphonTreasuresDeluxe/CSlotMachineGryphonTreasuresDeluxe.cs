@@ -825,12 +825,12 @@ public class CSlotMachineGryphonTreasuresDeluxe : CSlotMachineBase
 		bool isBetLineIncreaseValid = m_BetLineIndex < BetLineConfig.Length - 1 &&
 			GetBetByIndex (m_BetLineIndex + 1) * m_ActivePayLinesCount <= m_Credits;
 
-		bool mainFlag = !m_IsAutoSpin && !m_IsBonusGameActive && !m_IsWonEffectEnabled && !m_IsRiskGameActive && m_SpinedSymbolsCount <= 0 && m_WinSum == 0;
+		bool isControlActive = !m_IsAutoSpin && !m_IsBonusGameActive && !m_IsWonEffectEnabled && !m_IsRiskGameActive && m_SpinedSymbolsCount <= 0 && m_WinSum == 0;
 
-		IncLinesButton.interactable = mainFlag && isActivePayLinesCountIncreaseValid;
-		IncBetLineButton.interactable = mainFlag && isBetLineIncreaseValid;
-		DecLinesButton.interactable = mainFlag && m_ActivePayLinesCount > 1;
-		DecBetLineButton.interactable = mainFlag && m_BetLineIndex > 0;
+		IncLinesButton.interactable = isControlActive && isActivePayLinesCountIncreaseValid;
+		IncBetLineButton.interactable = isControlActive && isBetLineIncreaseValid;
+		DecLinesButton.interactable = isControlActive && m_ActivePayLinesCount > 1;
+		DecBetLineButton.interactable = isControlActive && m_BetLineIndex > 0;
 
 		for (int i = m_ActivePayLinesCount; i < m_PayLines.Length; i++)
 			m_PayLines [i].HideLine ();
@@ -863,11 +863,8 @@ public class CSlotMachineGryphonTreasuresDeluxe : CSlotMachineBase
 
 	public override Vector2 CoordToPos(Vector2 _Coord)
     {
-		Vector2 pos = new Vector2 ((_Coord.x - CSlotMachineBase.ReelsCount / 2) * CellSize.x,
+		return new Vector2 ((_Coord.x - CSlotMachineBase.ReelsCount / 2) * CellSize.x,
 			(_Coord.y - CSlotMachineBase.SymbolsCount / 2) * CellSize.y);
-						
-
-		return pos;
 	}
 
 	public override float GetLeftLabelPositionYOffset (int _SymbolIndex)
@@ -877,8 +874,7 @@ public class CSlotMachineGryphonTreasuresDeluxe : CSlotMachineBase
 		m_LeftLabelPositionYOffsets [_SymbolIndex] = pos + 1;
 		if (pos % 2 != 0)
 			pos = -pos - 1;
-		float res = (pos / 2) * labelOffset;
-		return res;
+		return (pos / 2) * labelOffset;
 	}
 
 	public override float GetRightLabelPositionYOffset (int _SymbolIndex)
@@ -888,13 +884,12 @@ public class CSlotMachineGryphonTreasuresDeluxe : CSlotMachineBase
 		m_RightLabelPositionYOffsets [_SymbolIndex] = pos + 1;
 		if (pos % 2 != 0)
 			pos = pos * (-1) - 1;
-		float res = (pos / 2) * labelOffset;
-		return res;
+		return (pos / 2) * labelOffset;
 	}
 
 	private void CheckPayLines ()
 	{
-        long ItemAmount = (IsBonusGameActive () ? 3 : 1);
+        long bonusMultiplier = (IsBonusGameActive () ? 3 : 1);
 
 		m_WonLinesIndex = 0;
 		m_IsWonEffectEnabled = false;
@@ -982,10 +977,10 @@ public class CSlotMachineGryphonTreasuresDeluxe : CSlotMachineBase
 			long multiplier = wildFlag ? 2 : 1;
 			if (!nonWildSymbol)
 				multiplier = 1;
-			long cost = (long)symbol.GetCost (lineCount) * GetBet () * multiplier * ItemAmount;
+			long cost = (long)symbol.GetCost (lineCount) * GetBet () * multiplier * bonusMultiplier;
 			long wildCost = 0;
 			if (wildCount != 0)
-				wildCost = (long)wildSymbols [0].GetCost (wildCount) * GetBet () * ItemAmount;
+				wildCost = (long)wildSymbols [0].GetCost (wildCount) * GetBet () * bonusMultiplier;
 			if (cost >= wildCost) {
 				float delay = WonEffectTime;
 				EWonType won = EWonType.WT_BASE;
@@ -1041,7 +1036,7 @@ public class CSlotMachineGryphonTreasuresDeluxe : CSlotMachineBase
 				CSymbolGryphonTreasuresDeluxe symbol = m_Symbols [i, j];
 				if (symbol.GetSymbolType () != ESymbolTypeGryphonTreasuresDeluxe.ST_SCATTER)
                     continue;
-				scatterCells.Add (new Vector2 ((float)i, (float)j));
+				scatterCells.Add (new Vector2 (i, j));
 				scatterSymbols.Add (symbol);
 				scatterIndices.Add (scatterCount++);
 			}
@@ -1051,7 +1046,7 @@ public class CSlotMachineGryphonTreasuresDeluxe : CSlotMachineBase
 			SetGreyscaleIconMode ();
 			CPayLine line = CreateScatterLine (scatterCells);
 			long cost = (long)scatterSymbols[0].GetCost(scatterCount) * GetBet()
-				* m_ActivePayLinesCount * ItemAmount;
+				* m_ActivePayLinesCount * bonusMultiplier;
 			AudioClip clip = scatterCount >= 3 ? IconsWonScatterLong : IconsWonScatter;
 			if (scatterCount >= 3) {
 				m_WonLines.Add (new CWonLineGryphonTreasuresDeluxe (

@@ -296,7 +296,7 @@ public void StartSpin()
 
         for (int i = 0, Count = m_Reels.Length; i < Count; i++)
         {
-            int ReelIndex = (int)CheckType == 0 ? i : (Count - 1 - i);
+            int ReelIndex = CheckType == ECheckPayLinesType.CPLT_FromLeftToRight ? i : (Count - 1 - i);
             int SpinOffset = Random.Range(RandMin, RandMax);
 
             if (m_IsBonusGameActive && Random.Range(0, 100) >= ChanceGetScatterInBonusGame)
@@ -1026,8 +1026,7 @@ private void SetBetLineIndex(int _Index)
 
 public override Vector2 CoordToPos(Vector2 _Coord)
     {
-        Vector2 Pos = new Vector2((_Coord.x - ReelsCount / 2) * CellSize.x, (_Coord.y - SymbolsCount / 2) * CellSize.y);
-        return Pos;
+        return new Vector2((_Coord.x - ReelsCount / 2) * CellSize.x, (_Coord.y - SymbolsCount / 2) * CellSize.y);
     }
 
 public override float GetLeftLabelPositionYOffset(int _SymbolIndex)
@@ -1075,12 +1074,12 @@ private void CheckPayLines()
             List<CSymbolWildAfrica> IconsLeftWilds = new List<CSymbolWildAfrica>();
             Vector2[] LineCells = PayLinesConfig.GetLineCells(PlineIndex);
 
-            int Start = (int)CheckType == 0 ? 0 : LineCells.Length - 1;
+            int Start = CheckType == ECheckPayLinesType.CPLT_FromLeftToRight ? 0 : LineCells.Length - 1;
             bool HasWildSymbols = false;
             CSymbolWildAfrica FirstSymbol = m_Symbols[(int)LineCells[Start].x, (int)LineCells[Start].y];
-            ESymbolTypeWildAfrica StartWildRoute = FirstSymbol.GetSymbolType();
+            ESymbolTypeWildAfrica PrevType = FirstSymbol.GetSymbolType();
             //- 
-            ESymbolTypeWildAfrica CheckRoute = StartWildRoute == ESymbolTypeWildAfrica.ST_WILD ? ESymbolTypeWildAfrica.ST_INVALID : StartWildRoute;
+            ESymbolTypeWildAfrica LineType = PrevType == ESymbolTypeWildAfrica.ST_WILD ? ESymbolTypeWildAfrica.ST_INVALID : PrevType;
             bool ContainsNotWild = false;
             IconsLeftIndex.Add(Start);
             IconsLeft.Add(FirstSymbol);
@@ -1090,7 +1089,7 @@ private void CheckPayLines()
                 ContainsNotWild = true;
             }
 
-            if (StartWildRoute == ESymbolTypeWildAfrica.ST_WILD)
+            if (PrevType == ESymbolTypeWildAfrica.ST_WILD)
             {
                 IconsLeftWildsIndex.Add(Start);
                 IconsLeftWilds.Add(FirstSymbol);
@@ -1098,27 +1097,27 @@ private void CheckPayLines()
             }
 
             bool CheckRightWildFlow = false;
-            ESymbolTypeWildAfrica LastRoute = ESymbolTypeWildAfrica.ST_WILD;
+            ESymbolTypeWildAfrica LastType = ESymbolTypeWildAfrica.ST_WILD;
 
             for (int i = 1; i < LineCells.Length; i++)
             {
-                int Tap = (int)CheckType == 0 ? i : (Start - i);
-                var Symbol = m_Symbols[(int)LineCells[Tap].x, (int)LineCells[Tap].y];
-                ESymbolTypeWildAfrica Route = Symbol.GetSymbolType();
+                int Index = CheckType == ECheckPayLinesType.CPLT_FromLeftToRight ? i : (Start - i);
+                var Symbol = m_Symbols[(int)LineCells[Index].x, (int)LineCells[Index].y];
+                ESymbolTypeWildAfrica CurrentType = Symbol.GetSymbolType();
 
-                if (Route == ESymbolTypeWildAfrica.ST_SCATTER || CheckRoute == ESymbolTypeWildAfrica.ST_SCATTER)
+                if (CurrentType == ESymbolTypeWildAfrica.ST_SCATTER || LineType == ESymbolTypeWildAfrica.ST_SCATTER)
                 {
                     break;
                 }
 
-                if (CheckRoute != ESymbolTypeWildAfrica.ST_INVALID && CheckRoute != Route && Route != ESymbolTypeWildAfrica.ST_WILD)
+                if (LineType != ESymbolTypeWildAfrica.ST_INVALID && LineType != CurrentType && CurrentType != ESymbolTypeWildAfrica.ST_WILD)
                 {
                     break;
                 }
 
-                if (Route != ESymbolTypeWildAfrica.ST_WILD)
+                if (CurrentType != ESymbolTypeWildAfrica.ST_WILD)
                 {
-                    CheckRoute = Route;
+                    LineType = CurrentType;
                     FirstSymbol = Symbol;
                 }
                 else
@@ -1126,26 +1125,26 @@ private void CheckPayLines()
                     HasWildSymbols = true;
                 }
 
-                IconsLeftIndex.Add(Tap);
+                IconsLeftIndex.Add(Index);
                 IconsLeft.Add(Symbol);
 
-                if (Route != ESymbolTypeWildAfrica.ST_WILD)
+                if (CurrentType != ESymbolTypeWildAfrica.ST_WILD)
                 {
                     ContainsNotWild = true;
                 }
 
-                if ((StartWildRoute == ESymbolTypeWildAfrica.ST_WILD) && (Route == ESymbolTypeWildAfrica.ST_WILD) && !CheckRightWildFlow)
+                if ((PrevType == ESymbolTypeWildAfrica.ST_WILD) && (CurrentType == ESymbolTypeWildAfrica.ST_WILD) && !CheckRightWildFlow)
                 {
-                    IconsLeftWildsIndex.Add(Tap);
+                    IconsLeftWildsIndex.Add(Index);
                     IconsLeftWilds.Add(Symbol);
                 }
-                LastRoute = Route;
-                StartWildRoute = Route;
+                LastType = CurrentType;
+                PrevType = CurrentType;
             }
 
             for (int i = 0; i < IconsLeftWildsIndex.Count; i++)
             {
-                if (IconsLeftWildsIndex[i] != ((int)CheckType == 0 ? i : (Start - i)))
+                if (IconsLeftWildsIndex[i] != (CheckType == ECheckPayLinesType.CPLT_FromLeftToRight ? i : (Start - i)))
                 {
                     IconsLeftWildsIndex.Clear();
                     IconsLeftWilds.Clear();
@@ -1188,9 +1187,9 @@ private void CheckPayLines()
                 EWonType WonType = EWonType.WT_BASE;
                 AudioClip WonSound = IconsWonScatter;
 
-                if (CheckRoute >= 0)
+                if (LineType >= 0)
                 {
-                    WonSound = IconsWonShort[(int)CheckRoute];
+                    WonSound = IconsWonShort[(int)LineType];
                 }
 
                 if (IconsCount > ShortWonEffectIconCount && IconsCount < ExtraWonEffectIconCount)
@@ -1198,9 +1197,9 @@ private void CheckPayLines()
                     ShowTime = WonEffectTime;
                     WonType = EWonType.WT_BASE;
 
-                    if (CheckRoute >= 0)
+                    if (LineType >= 0)
                     {
-                        WonSound = IconsWonMiddle[(int)CheckRoute];
+                        WonSound = IconsWonMiddle[(int)LineType];
                     }
                     else
                     {
@@ -1212,9 +1211,9 @@ private void CheckPayLines()
                     ShowTime = ExtraWonEffectTime;
                     WonType = EWonType.WT_EXTRA;
 
-                    if (CheckRoute >= 0)
+                    if (LineType >= 0)
                     {
-                        WonSound = IconsWonLong[(int)CheckRoute];
+                        WonSound = IconsWonLong[(int)LineType];
                     }
                     else
                     {
@@ -1374,17 +1373,16 @@ private void SetGreyscaleIconMode()
 
         CSymbolWildAfrica Symbol;
 
-        CSymbolWildAfrica[,] SymbolMap = m_Symbols;
         int ReelInd;
-        int ReelCount = SymbolMap.GetLength(0);
+        int ReelCount = m_Symbols.GetLength(0);
         int SymbolInd;
-        int SymbInCount = SymbolMap.GetLength(1);
+        int SymbInCount = m_Symbols.GetLength(1);
 
         for (ReelInd = 0; ReelInd < ReelCount; ReelInd++)
         {
             for (SymbolInd = 0; SymbolInd < SymbInCount; SymbolInd++)
             {
-                Symbol = SymbolMap[ReelInd, SymbolInd];
+                Symbol = m_Symbols[ReelInd, SymbolInd];
 
                 if (Symbol != null)
                 {
@@ -1420,17 +1418,16 @@ private void HideAllWonEffects()
             PayLine.SetLabelBaseColor();
         }
         CSymbolWildAfrica Symbol;
-        CSymbolWildAfrica[,] SymbolMap = m_Symbols;
         int ReelInd;
-        int ReelCount = SymbolMap.GetLength(0);
+        int ReelCount = m_Symbols.GetLength(0);
         int SymbolInd;
-        int SymbInCount = SymbolMap.GetLength(1);
+        int SymbInCount = m_Symbols.GetLength(1);
 
         for (ReelInd = 0; ReelInd < ReelCount; ReelInd++)
         {
             for (SymbolInd = 0; SymbolInd < SymbInCount; SymbolInd++)
             {
-                Symbol = SymbolMap[ReelInd, SymbolInd];
+                Symbol = m_Symbols[ReelInd, SymbolInd];
 
                 if (Symbol != null)
                 {
@@ -1558,17 +1555,16 @@ private void HideWonEffect()
         if (m_CheatEffectType == EEffectType.ET_Grayscale)
         {
             CSymbolWildAfrica Symbol;
-            CSymbolWildAfrica[,] SymbolMap = m_Symbols;
             int ReelInd;
-            int ReelCount = SymbolMap.GetLength(0);
+            int ReelCount = m_Symbols.GetLength(0);
             int SymbolInd;
-            int SymbInCount = SymbolMap.GetLength(1);
+            int SymbInCount = m_Symbols.GetLength(1);
 
             for (ReelInd = 0; ReelInd < ReelCount; ReelInd++)
             {
                 for (SymbolInd = 0; SymbolInd < SymbInCount; SymbolInd++)
                 {
-                    Symbol = SymbolMap[ReelInd, SymbolInd];
+                    Symbol = m_Symbols[ReelInd, SymbolInd];
                     Symbol.SetDarkColor();
                 }
             }
@@ -1694,9 +1690,9 @@ public override void SavePlayerStates()
         if (!m_IsTournamentActive)
         {
         m_Credits = ObscuredPrefs.HasKey("Credits") ? ObscuredPrefs.GetLong("Credits") : DefaultCredits;
-        m_ActivePayLinesCount = (ObscuredInt)UserManager.Instance.MaxLines;
+        m_ActivePayLinesCount = UserManager.Instance.MaxLines;
         m_BetLineIndex = ObscuredPrefs.HasKey("BetIndex") ? ObscuredPrefs.GetInt("BetIndex") : DefaultBetIndex;
-        m_WinSum = (ObscuredLong)(ObscuredPrefs.HasKey("WinSum") ? ObscuredPrefs.GetInt("WinSum") : 0);
+        m_WinSum = ObscuredPrefs.HasKey("WinSum") ? ObscuredPrefs.GetInt("WinSum") : 0;
         m_IsBonusGameActive = ObscuredPrefs.HasKey("IsBonusGameActive") ? ObscuredPrefs.GetBool("IsBonusGameActive") : false;
         m_BonusIconType = ObscuredPrefs.HasKey("BonusIconType") ? ObscuredPrefs.GetInt("BonusIconType") : -1;
         m_BonusSpinCount = ObscuredPrefs.HasKey("BonusSpinCount") ? ObscuredPrefs.GetInt("BonusSpinCount") : 0;
@@ -1705,7 +1701,7 @@ public override void SavePlayerStates()
         {
             var Tournament = UserManager.Instance.GetCurrentTournament();
             m_Credits = DefaultCredits;
-            m_ActivePayLinesCount = (ObscuredInt)UserManager.Instance.MaxLines;
+            m_ActivePayLinesCount = UserManager.Instance.MaxLines;
             m_BetLineIndex = 0;
             m_TournamentBet = Tournament.m_Bet;
             m_WinSum = Tournament.m_WinSum;

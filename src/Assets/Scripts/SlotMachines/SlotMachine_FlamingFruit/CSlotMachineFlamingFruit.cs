@@ -178,9 +178,9 @@ public class CSlotMachineFlamingFruit : CSlotMachineBase
 
         m_MenuInfo.Init(this);
 
-        SetBaseGameControlsVisible(!(bool)m_IsTournamentActive);
+        SetBaseGameControlsVisible(!m_IsTournamentActive);
 
-        if((bool)m_IsBonusGameActive)
+        if(m_IsBonusGameActive)
         {
             if((int)m_BonusSpinCount > 0) //if has been close then resume
             {
@@ -191,12 +191,12 @@ public class CSlotMachineFlamingFruit : CSlotMachineBase
                 m_IsBonusGameActive = false;
         }
 
-        if((bool)m_IsTournamentActive)
+        if(m_IsTournamentActive)
         {
             m_TournamentGame.StartGame();
         }
 
-        if(!(bool)m_IsBonusGameActive && (long)m_WinSum > 0)
+        if(!m_IsBonusGameActive && m_WinSum > 0)
         {
             m_Credits += m_WinSum;
             AddTournamentsScore(m_WinSum);
@@ -872,7 +872,7 @@ public class CSlotMachineFlamingFruit : CSlotMachineBase
 
         bool hasLinesAvaiable = m_ActivePayLinesCount < m_PayLines.Length && (GetBet() * (m_ActivePayLinesCount + 1)) <= m_Credits;
         bool hasLineBetAvaiable = m_BetLineIndex < BetLineConfig.Length - 1 && (GetBetByIndex(m_BetLineIndex + 1) * m_ActivePayLinesCount) <= m_Credits;
-        bool isControlActive = !m_IsAutoSpin && !m_IsBonusGameActive && !m_IsWonEffectEnabled && !m_IsRiskGameActive && m_SpinedSymbolsCount <= 0 && (long)m_WinSum == 0;
+        bool isControlActive = !m_IsAutoSpin && !m_IsBonusGameActive && !m_IsWonEffectEnabled && !m_IsRiskGameActive && m_SpinedSymbolsCount <= 0 && m_WinSum == 0;
 
         IncLinesButton.interactable = isControlActive && hasLinesAvaiable;
         IncBetLineButton.interactable = isControlActive && hasLineBetAvaiable;
@@ -914,8 +914,7 @@ public class CSlotMachineFlamingFruit : CSlotMachineBase
 
     public override Vector2 CoordToPos(Vector2 _Coord)
     {
-        Vector2 pos = new Vector2((_Coord.x - ReelsCount / 2) * CellSize.x, (_Coord.y - SymbolsCount / 2) * CellSize.y);
-        return pos;
+        return new Vector2((_Coord.x - ReelsCount / 2) * CellSize.x, (_Coord.y - SymbolsCount / 2) * CellSize.y);
     }
 
     public override float GetLeftLabelPositionYOffset(int _SymbolIndex)
@@ -1424,7 +1423,7 @@ public class CSlotMachineFlamingFruit : CSlotMachineBase
         }
         else
         {
-            m_TournamentGame.SavePlayerStates((long)m_WinSum, (bool)m_IsBonusGameActive, 
+            m_TournamentGame.SavePlayerStates(m_WinSum, m_IsBonusGameActive, 
                                               (int)m_BonusIconType, m_BonusSpinCount);
         }
     }

@@ -976,9 +976,7 @@ public class CSlotMachineDolphinAndPearls : CSlotMachineBase
 	//------------------------------------------------------------------------
 	public override Vector2 CoordToPos(Vector2 _Coord)
 	{
-		Vector2 pos = new Vector2((_Coord.x - ReelsCount / 2) * CellSize.x, (_Coord.y - SymbolsCount / 2) * CellSize.y);
-
-		return pos;
+		return new Vector2((_Coord.x - ReelsCount / 2) * CellSize.x, (_Coord.y - SymbolsCount / 2) * CellSize.y);
 	}
 
 	//------------------------------------------------------------------------
@@ -1010,7 +1008,7 @@ public class CSlotMachineDolphinAndPearls : CSlotMachineBase
 	//------------------------------------------------------------------------
 	void CheckPayLines()
 	{
-		long Coeff = (IsBonusGameActive() ? 3 : 1);
+		long bonusCoeff = (IsBonusGameActive() ? 3 : 1);
 
 		m_WonLinesIndex = 0;
 		m_IsWonEffectEnabled = false;
@@ -1106,14 +1104,14 @@ public class CSlotMachineDolphinAndPearls : CSlotMachineBase
 			if (pLineCount < pLineMin && pWildCount < pWildLineMin)
 				continue;
 
-			long coeff = (IsFindWild ? 2 : 1);
+			long wildCoeff = (IsFindWild ? 2 : 1);
 			if (!NotWildSymbol)
-				coeff = 1;
-			long payLineCost = (long)symbol.GetCost(pLineCount) * (long)GetBet() * coeff * Coeff;
+				wildCoeff = 1;
+			long payLineCost = (long)symbol.GetCost(pLineCount) * GetBet() * wildCoeff * bonusCoeff;
 			
 			long wildPayLineCost = 0;
 			if (pWildCount != 0)
-				wildPayLineCost = (long)wildPayLineSymbols[0].GetCost(pWildCount) * (long)GetBet() * Coeff;
+				wildPayLineCost = (long)wildPayLineSymbols[0].GetCost(pWildCount) * GetBet() * bonusCoeff;
 			
 			if (payLineCost >= wildPayLineCost)
 			{
@@ -1193,7 +1191,7 @@ public class CSlotMachineDolphinAndPearls : CSlotMachineBase
 			SetGreyscaleIconMode();
 			CPayLine scatterLine = CreateScatterLine(cells);
 			
-			long scatterPayLineCost = (long)payLineSymbolsScatter[0].GetCost(scatterReelCount) * (long)GetBet() * m_ActivePayLinesCount * Coeff;
+			long scatterPayLineCost = (long)payLineSymbolsScatter[0].GetCost(scatterReelCount) * GetBet() * m_ActivePayLinesCount * bonusCoeff;
 			AudioClip clip = scatterReelCount >= 3 ? IconsWonScatterLong : IconsWonScatter;
 			if (scatterReelCount >= 3)
 			{
