@@ -1134,7 +1134,7 @@ public class CSlotMachinePoseidonsTreasures : CSlotMachineBase
         if(Offset % 2 != 0)
             Offset = Offset * -1 - 1;
 
-        return (Single)(Offset / 2) * SectionSize;
+        return (Offset / 2) * SectionSize;
     }
 
     public override Single GetRightLabelPositionYOffset(Int32 _SymbolIndex)
@@ -1147,7 +1147,7 @@ public class CSlotMachinePoseidonsTreasures : CSlotMachineBase
         if (Offset % 2 != 0)
             Offset = Offset * -1 - 1;
 
-        return (Single)(Offset / 2) * SectionSize;
+        return (Offset / 2) * SectionSize;
     }
 
 

@@ -116,10 +116,10 @@ public class CSlotMachineBookOfRaDeluxe : CSlotMachineBase {
 
 	public GameObject BonusBackgroundGroup;				    //Аудио группа с фоновым звуком для бонусной игры.
 
-	ObscuredLong m_Credits = (ObscuredLong)0;						//Количество доступных кредитов.
-	ObscuredInt m_BetLineIndex = (ObscuredInt)0;					//Индекс текущей ставки на линию.
-	ObscuredInt m_ActivePayLinesCount = (ObscuredInt)0;			    //Количество активных выплатных линий.
-	ObscuredLong m_WinSum = (ObscuredLong)0;						//Накопленная сумма выигрыша.
+	ObscuredLong m_Credits = 0;						//Количество доступных кредитов.
+	ObscuredInt m_BetLineIndex = 0;					//Индекс текущей ставки на линию.
+	ObscuredInt m_ActivePayLinesCount = 0;			    //Количество активных выплатных линий.
+	ObscuredLong m_WinSum = 0;						//Накопленная сумма выигрыша.
 
     public CAdsSystem m_AdsSystem;          //Система показа рекламных роликов.
 
@@ -152,10 +152,10 @@ public class CSlotMachineBookOfRaDeluxe : CSlotMachineBase {
 
 	private bool                        m_WasBonusGamePlaing;                                       // признак того, что до этого была запущена бонусная игра (для появления видеорекламы после завершения бонусного набора).
 
-	private ObscuredBool				m_IsBonusGameActive = (ObscuredBool)false;	                // признак активности бонусной игры (free spins).
-	private ObscuredInt					m_BonusIconType = (ObscuredInt)(-1);		                // тип иконки, активирующей бонусную игру (для случаев, когда скаттер активирует бонус).
+	private ObscuredBool				m_IsBonusGameActive = false;	                // признак активности бонусной игры (free spins).
+	private ObscuredInt					m_BonusIconType = -1;		                // тип иконки, активирующей бонусную игру (для случаев, когда скаттер активирует бонус).
 
-	private ObscuredInt					m_BonusSpinCount = (ObscuredInt)0;		                    // количество бесплатных раскруток, для бонусной игры.
+	private ObscuredInt					m_BonusSpinCount = 0;		                    // количество бесплатных раскруток, для бонусной игры.
 
 	private bool						m_IsRiskGameActive;					                        // признак активности SPECIAL игры.
 
@@ -176,7 +176,7 @@ public class CSlotMachineBookOfRaDeluxe : CSlotMachineBase {
 
     public CTournamentGame              m_TournamentGame;                                           // управление турнирной игрой.
 
-    public ObscuredBool					m_IsTournamentActive = (ObscuredBool)false;		            // признак активности турнирной игры.
+    public ObscuredBool					m_IsTournamentActive = false;		            // признак активности турнирной игры.
 	private int							m_TournamentBet = 10;				                        // ставка для турнирной игры.
 
     public GameObject DebugPanel;
